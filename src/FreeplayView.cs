@@ -7,7 +7,6 @@ using ExitGames.Client.Photon;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
-using UnityEngine.UI;
 
 [RequireComponent(typeof(PhotonView))]
 public class FreeplayView : Photon.MonoBehaviour {

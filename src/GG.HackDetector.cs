@@ -29,14 +29,14 @@ public class GGDetector : MonoBehaviour
         // Exact comparison works because the same values are added in the same order as in Start.
         if ((float)total != (float)sum)
         {
-            SpeedhackDetector.instance.OnCheatDetection();
+            SpeedHackDetector.instance.OnCheatDetection();
             return;
         }
 
         // Also catches vars already changed before Start ran.
         if (Mathf.Abs((float) total - fixSum) > 0.000002f)
         {
-            SpeedhackDetector.instance.OnCheatDetection();
+            SpeedHackDetector.instance.OnCheatDetection();
             return;
         }
     }

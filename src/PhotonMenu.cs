@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PhotonMenu : MonoBehaviour
+{
+	public float version;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerList : MonoBehaviour
+{
+	public PlayerLable[] playerLables;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlayerName : MonoBehaviour
+{
+	public string playerName;
+	public string playerID;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Weapon : MonoBehaviour
+{
+	public PhotonPlayer owner;
+	public GameObject movingPart;
+}
