@@ -5,7 +5,7 @@ using System.Reflection;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
-public class GameScene
+public partial class GameScene
 {
 	public const string CarPrefab = "VAZ_2106";
 	public int mode;
