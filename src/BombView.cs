@@ -96,7 +96,7 @@ public class BombView : Photon.MonoBehaviour
 
 	void GiveBomb()
 	{
-		// The master hands the bomb to a random car when nobody holds it.
+		// ColliderDetector passes the bomb only from a holder, so the master hands it to a random car to begin with.
 		if (PhotonNetwork.isMasterClient && started && bombOwner == null && listCars.Count > 0)
 		{
 			photonView.RPC("SetNewOwner", PhotonTargets.All, listCars[Random.Range(0, listCars.Count)].photonView.owner, PhotonNetwork.time);
@@ -157,20 +157,10 @@ public class BombView : Photon.MonoBehaviour
 		}
 		UIObject.instance.waitingLabel.SetActive(false);
 		UIObject.instance.finishMenu.SetActive(true);
-		// The least time holding the bomb comes first.
-		listCars.RemoveAll(x => x == null);
-		listCars.Sort((x, y) => ((float)x.timeWithCrown).CompareTo((float)y.timeWithCrown));
-		for (int i = 0; i < listCars.Count; i++)
-		{
-			if (listCars[i].photonView.isMine)
-			{
-				UIObject.instance.uiComp[0].GetComponent<UILabel>().text = (i + 1).ToString();
-				UIObject.instance.uiComp[1].GetComponent<UILabel>().text = Menu.NiceTime(listCars[i].timeWithCrown);
-			}
-		}
 		ended = true;
 	}
 
+	// A holder who leaves would leave nobody able to take the bomb: it goes to another car.
 	void OnPhotonPlayerDisconnected(PhotonPlayer player)
 	{
 		listCars.RemoveAll(x => x == null || x.photonView.owner == player);

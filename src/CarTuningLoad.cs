@@ -249,6 +249,7 @@ public class CarTuningLoad : MonoBehaviour
     {
         ObscuredPrefs.SetBool(sendToBuyingSpoilersPrefs[selectedSpoiler], true);
         SelectSpoiler();
+        UpdateBuyingSpoilers();
     }
 
     public void BuyVozduh()

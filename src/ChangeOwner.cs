@@ -16,7 +16,12 @@ public class ChangeOwner : Photon.MonoBehaviour
 
     void Update()
     {
-        // listCars must not be empty, or this throws every frame.
+        // Nothing to do until BallView hands on the first car.
+        if (listCars.Count == 0)
+        {
+            return;
+        }
+
         LerpCar nearestCar = listCars[0];
 
         float nearestDist = Vector3.Distance(nearestCar.transform.position, transform.position);

@@ -32,5 +32,38 @@ public class ColliderDetector : MonoBehaviour
             }
 
         }
+        Chase(other, 1);
+    }
+
+    private void OnTriggerStay(Collider other)
+    {
+        Chase(other, 0);
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        Chase(other, -1);
+    }
+
+    // Mode 5: a cop car's triggerChase on this bandit's body, counted on every client by the bandit's player.
+    void Chase(Collider other, int contact)
+    {
+        LerpCar cop = other.GetComponentInParent<LerpCar>(), bandit = GetComponentInParent<LerpCar>();
+        if (cop == null || other != cop.triggerChase || !cop.isCop || bandit.isCop || (int)PhotonNetwork.room.customProperties["mode"] != 5)
+            return;
+        FreeplayView.CollidedCar c = FreeplayView.instance.collidedCars.Find(x => x.player == bandit.photonView.owner);
+        if (c == null)
+        {
+            if (contact > 0)
+                FreeplayView.instance.collidedCars.Add(new FreeplayView.CollidedCar(bandit.photonView.owner));
+            return;
+        }
+        c.collided += contact;
+        if (contact == 0)
+        {
+            c.timeAll += Time.deltaTime;
+            if (cop.photonView.isMine)
+                c.timeMy += Time.deltaTime;
+        }
     }
 }

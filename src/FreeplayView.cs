@@ -317,7 +317,7 @@ public class FreeplayView : Photon.MonoBehaviour {
 
 					float timeAll = 0;
 
-					foreach (var c in collidedCars)
+					foreach (var c in collidedCars.ToArray())
 						if (lerpCar != null && lerpCar.photonView.owner == c.player)
 						{
 							timeAll = c.timeAll;

@@ -14,6 +14,8 @@ public class MobileArrowCarController : CarController {
 	public TouchButton handbrakeButton;
 	public TouchButton steerLeftButton;
 	public TouchButton steerRightButton;
+	public TouchButton gearUpButton;
+	public TouchButton gearDownButton;
 
 	protected override void GetInput(out float throttleInput, out float brakeInput, out float steerInput, out float handbrakeInput, out float clutchInput, out bool startEngineInput, out int targetGear)
 	{
@@ -24,7 +26,7 @@ public class MobileArrowCarController : CarController {
 		throttleInput = 0;
 		brakeInput = 0;
 		handbrakeInput = 0;
-		// The gearbox shifts by itself; before the game starts every input stays at zero.
+		// Without a gear tap the current gear is returned unchanged; before the game starts every input stays at zero.
 		targetGear = drivetrain.gear;
 		if (!gameStarted) return;
 
@@ -34,7 +36,7 @@ public class MobileArrowCarController : CarController {
 		if (Input.GetKey(KeyCode.UpArrow)) throttleInput = 1;
 		if (Input.GetKey(KeyCode.Space)) handbrakeInput = 1;
 
-		bool left = false, right = false;
+		bool left = false, right = false, gearUp = false, gearDown = false;
 		int touchCount = Input.touchCount;
 		for (int i = 0; i < touchCount; ++i) {
 			Touch touch = Input.GetTouch(i);
@@ -42,12 +44,17 @@ public class MobileArrowCarController : CarController {
 			if (Pressed(throttleButton, touch)) throttleInput = 1;
 			if (Pressed(brakeButton, touch)) brakeInput = 1;
 			if (Pressed(handbrakeButton, touch)) handbrakeInput = 1;
-			if (Pressed(steerLeftButton, touch)) left = true;
-			if (Pressed(steerRightButton, touch)) right = true;
+			// The arrow buttons steer like the arrow keys: right wins when both are held.
+			if (Pressed(steerLeftButton, touch)) { left = true; steerInput = -1; }
+			if (Pressed(steerRightButton, touch)) { right = true; steerInput = 1; }
+			// Gear buttons react only on the first frame of a touch; both in the same frame cancel out.
+			if (touch.phase == TouchPhase.Began) {
+				if (Pressed(gearUpButton, touch)) gearUp = true;
+				if (Pressed(gearDownButton, touch)) gearDown = true;
+			}
 		}
-		// Both arrows held cancel out.
-		if (left && !right) steerInput = -1;
-		else if (right && !left) steerInput = 1;
+		if (gearUp && !gearDown) targetGear++;
+		else if (gearDown && !gearUp) targetGear--;
 
 		// Released alpha is applied after all touches are checked, so a pressed button stays dimmed.
 		Release(throttleButton, throttleInput);
@@ -55,6 +62,8 @@ public class MobileArrowCarController : CarController {
 		Release(handbrakeButton, handbrakeInput);
 		Release(steerLeftButton, left ? 1 : 0);
 		Release(steerRightButton, right ? 1 : 0);
+		Release(gearUpButton, gearUp ? 1 : 0);
+		Release(gearDownButton, gearDown ? 1 : 0);
 	}
 
 	bool Pressed(TouchButton button, Touch touch)

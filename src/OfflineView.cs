@@ -137,12 +137,30 @@ public class OfflineView : Photon.MonoBehaviour {
   	}
 
     public void EndTime(){
+      End();
     }
 
     public void EndDrift(){
+      End();
     }
 
     public void EndCountDown(){
+      End();
+    }
+
+    // Each training end stops the run once, hides the point and waypoint, removes the controls and shows the menu with the result.
+    void End(){
+      if(ended)
+        return;
+      started = false;
+      ended = true;
+      point.SetActive(false);
+      waypoint.SetActive(false);
+      Destroy(controller);
+      menu.SetActive(true);
+      Menu.Level.Type type = (Menu.Level.Type)PhotonNetwork.room.customProperties["type"];
+      myLabels[0].text = Localization.Get("GameTime") + " " + NiceTime(type == Menu.Level.Type.drift ? driftTimeToGo - myTimer : myTimer);
+      myLabels[1].text = Localization.Get("GamePoints") + " " + pcount + (type == Menu.Level.Type.countDown ? "" : " / " + pointsToGo);
     }
 
     string NiceTime(float t){

@@ -34,7 +34,8 @@ public class PotatoManager : Photon.MonoBehaviour
         long sumOfPot = 0;
         for (int j = 0; j < potatos.Count; j++)
         {
-            sumOfPot += (long)Mathf.Pow(2, j);
+            if (potatos[j].spawned)
+                sumOfPot += (long)Mathf.Pow(2, j);
         }
         photonView.RPC("SpawnPotato", info.sender, sumOfPot);
         if (NightQuest.instance.tronSpawned)

@@ -2,17 +2,15 @@ using UnityEngine;
 
 public class Xraybox : MonoBehaviour
 {
-	public GameObject xray;
-	public float interval = 1f;
-
 	public void StartInvoke()
 	{
-		// Once the cart is gone the box starts flashing its x-ray.
-		InvokeRepeating("Flash", interval, interval);
+		// Once the cart is gone the box blinks every second.
+		InvokeRepeating("Blink", 1f, 1f);
 	}
 
-	void Flash()
+	void Blink()
 	{
-		xray.SetActive(!xray.activeSelf);
+		Renderer r = GetComponent<Renderer>();
+		r.enabled = !r.enabled;
 	}
 }

@@ -95,7 +95,7 @@ public static class PhotonServer
         Receive(() =>
         {
             if (view != null)
-                ExecuteRpc(view, method, args ?? new object[0], from);
+                ExecuteRpc(view, method, args ?? new object[0], from, Ping / 2000.0);
         });
     }
 
@@ -200,9 +200,10 @@ public static class PhotonServer
     }
 
     // Runs the [PunRPC] methods of that name on the view's behaviours, adding the message info where the last parameter takes one.
-    internal static void ExecuteRpc(PhotonView view, string method, object[] args, PhotonPlayer sender)
+    // A remote player's RPC was sent half the ping ago.
+    internal static void ExecuteRpc(PhotonView view, string method, object[] args, PhotonPlayer sender, double delay = 0)
     {
-        var info = new PhotonMessageInfo(sender, PhotonNetwork.time, view);
+        var info = new PhotonMessageInfo(sender, PhotonNetwork.time - delay, view);
         bool found = false;
         foreach (MonoBehaviour behaviour in view.GetComponents<MonoBehaviour>())
         {

@@ -48,10 +48,12 @@ namespace com.playGenesis.VkUnityPlugin
         public static string LocalUserId = "1";
         public static readonly List<string> Requests = new List<string>();
         public static readonly List<WallPost> WallPosts = new List<WallPost>();
+        // The host makes the next call of this API method answer with an error.
+        public static string FailNext;
 
         static VkApi()
         {
-            EngineHost.Cleared += () => { currentToken = null; LocalUserId = "1"; uploads.Clear(); Requests.Clear(); WallPosts.Clear(); };
+            EngineHost.Cleared += () => { currentToken = null; LocalUserId = "1"; uploads.Clear(); Requests.Clear(); WallPosts.Clear(); FailNext = null; };
         }
 
         public bool isUserLoggedIn { get { return currentToken != null; } }
@@ -73,7 +75,9 @@ namespace com.playGenesis.VkUnityPlugin
                     int e = pair.IndexOf('=');
                     if (e > 0) p[pair.Substring(0, e)] = pair.Substring(e + 1).Trim('"');
                 }
-            if (callback != null) callback(Answer(method, p), args);
+            VkResponseRaw r = method == FailNext ? Error(10, "Internal server error") : Answer(method, p);
+            if (method == FailNext) FailNext = null;
+            if (callback != null) callback(r, args);
         }
 
         public void UploadToserverCall(string url, Action<VkResponseRaw, object[]> callback, byte[] data, string fileName, string mimeType, object[] args = null)
