@@ -1,53 +1,9 @@
-// Freeplay (modes 4, 5) and offline training scenes: what Unity's scenes and the car prefab hold
-// beyond Build's parts (sounds, chat row, player list cells, the car's player line and light).
+// The offline training scene: the player's car outside any online room, and the training point.
 using ExitGames.Client.Photon;
 using UnityEngine;
 
 public partial class GameScene
 {
-	public GameObject mapObjects;
-
-	public static GameScene BuildFreeplayScene(int mode, int map = 1)
-	{
-		var s = Build(mode, map);
-		var v = s.view.GetComponent<FreeplayView>();
-		v.coinDrop = Clip("coinDrop");
-		v.policeSiren = Clip("policeSiren");
-		v.jerrycanSound = Sound(s.view, "jerrycanSound");
-		v.pursuitScoreSound = Sound(s.view, "pursuitScoreSound");
-		s.mapObjects = Child(null, "mapObjects");
-		s.mapObjects.SetActive(false);
-		v.maps[0].GO = new[] { s.mapObjects };
-		v.originalGridNameCell.AddComponent<PlayerName>();
-		v.originalGridNameCell.AddComponent<UIButton>();
-		s.ui.gridFrags.AddComponent<UIGrid>();
-		s.carManager.GetComponent<PhotonChat>().ChatMsg.AddComponent<UIDragScrollView>();
-		var car = (GameObject)Resources.Load(CarPrefab);
-		var lerp = car.GetComponent<LerpCar>();
-		lerp.carLight = car.GetComponentInChildren<CarLight>(true);
-		car.GetComponentInChildren<ColliderDetector>(true).photonView = car.GetComponent<PhotonView>();
-		using (EngineHost.Assets())
-		{
-			var line = ((GameObject)lerp.playerLine).GetComponent<PlayerLine>();
-			line.pivot = Child(line.gameObject, "pivot").transform;
-			line.line = Child(line.pivot.gameObject, "line").transform;
-			line.wanted = Child(line.gameObject, "wanted");
-		}
-		return s;
-	}
-
-	static AudioClip Clip(string name)
-	{
-		return AudioClip.Create(name, 44100, 1, 44100, false);
-	}
-
-	static AudioSource Sound(GameObject parent, string name)
-	{
-		var source = Child(parent, name, typeof(AudioSource)).GetComponent<AudioSource>();
-		source.clip = Clip(name);
-		return source;
-	}
-
 	// The offline training level: an offline room of the level's type, the player's car placed in the
 	// scene (not networked), and the point, which carries OfflineView and is the trigger, with its spawns.
 	public static OfflineView BuildOffline(Menu.Level.Type type, int driftTimeToGo = 60)

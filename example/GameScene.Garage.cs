@@ -52,10 +52,8 @@ public partial class GameScene
 		Resources.Register("Blank32", Fill(32, Color.white));
 		var prefab = BuildCar(CarPrefab);
 		DressCar(prefab);
-		var camera = new GameObject("Main Camera", typeof(Camera), typeof(CarCameras));
-		camera.tag = "MainCamera";
-		camera.transform.position = new Vector3(4, 1.8f, -12);
-		s.cameras = camera.GetComponent<CarCameras>();
+		s.cameras = MainCamera();
+		s.cameras.transform.position = new Vector3(4, 1.8f, -12);
 
 		var ui = new GameObject("UI Root", typeof(AnimationManager), typeof(Menu), typeof(CarSelect));
 		var am = ui.GetComponent<AnimationManager>();

@@ -6,17 +6,7 @@ using UnityEngine;
 
 public partial class GameScene
 {
-	static GameObject NetAsset(string path, params System.Type[] components)
-	{
-		GameObject go;
-		using (EngineHost.Assets())
-			go = new GameObject(path, components);
-		Resources.Register(path, go);
-		return go;
-	}
-
-	// The car prefab as the garage dresses it: a second skin with plates, the body's trigger above the
-	// ground, a holder for potato bags; and the flame and bag prefabs.
+	// The car prefab as the garage dresses it: a second skin with plates, the body's trigger above the ground.
 	public static void NetDressCar()
 	{
 		var car = (GameObject)Resources.Load(CarPrefab);
@@ -42,13 +32,7 @@ public partial class GameScene
 			skin.plates.plateR = p[2];
 			skin.plates.plateRReg = p[3];
 			carSkin.skins = new[] { carSkin.skins[0], skin };
-			car.GetComponent<LerpCar>().potatoBagTransform = Child(car, "bags").transform;
-			car.GetComponentInChildren<ColliderDetector>(true).photonView = car.GetComponent<PhotonView>();
 		}
-		NetAsset("Game/Flame", typeof(ParticleSystem));
-		NetAsset("PotatoBag/Potato_Bag");
-		for (int i = 1; i <= 14; i++)
-			NetAsset("PotatoBag/Potato_Bag_" + i);
 	}
 
 	// A button of a tenth of the screen each way, centred at that screen fraction.

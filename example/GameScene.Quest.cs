@@ -15,7 +15,7 @@ public partial class GameScene
 	static AudioSource QuestSound(GameObject go)
 	{
 		var a = go.AddComponent<AudioSource>();
-		a.clip = AudioClip.Create(go.name, 44100, 1, 44100, false);
+		a.clip = Clip(go.name);
 		return a;
 	}
 
@@ -33,15 +33,12 @@ public partial class GameScene
 		return go;
 	}
 
-	// The car prefab's body trigger's view and solid body tagged "Car".
+	// The car prefab's solid body tagged "Car".
 	public static GameObject QuestCar(GameObject prefab)
 	{
 		using (EngineHost.Assets())
-		{
-			prefab.GetComponentInChildren<ColliderDetector>(true).photonView = prefab.GetComponent<PhotonView>();
 			if (prefab.transform.Find("bodyCollider") == null)
 				Child(prefab, "bodyCollider", typeof(BoxCollider)).tag = "Car";
-		}
 		return prefab;
 	}
 
@@ -79,12 +76,6 @@ public partial class GameScene
 	{
 		QuestCar(Resources.Load<GameObject>(CarPrefab));
 		BuildMarussia();
-		using (EngineHost.Assets())
-		{
-			Resources.Register("PotatoBag/Potato_Bag", new GameObject("Potato_Bag"));
-			for (int i = 1; i <= 14; i++)
-				Resources.Register("PotatoBag/Potato_Bag_" + i, new GameObject("Potato_Bag_" + i));
-		}
 		var go = new GameObject("NightQuest");
 		QuestSound(go);
 		QuestRenderer(Child(go, "floor")).gameObject.AddComponent<FloorVFXController>();

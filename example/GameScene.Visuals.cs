@@ -1,4 +1,4 @@
-// Visual parts of the car prefab as the prefab holds them (the light's lens flares, the body's link to the car's view),
+// Visual parts of the car prefab as the prefab holds them (the light's lens flares),
 // and a night or day scene with the own car and a remote player's car.
 using System.Linq;
 using ExitGames.Client.Photon;
@@ -14,7 +14,6 @@ public partial class GameScene
 		SceneManager.SetActiveSceneForHost("map", buildIndex);
 		var s = Build(4);
 		var prefab = Resources.Load<GameObject>(CarPrefab);
-		prefab.GetComponentInChildren<ColliderDetector>(true).photonView = prefab.GetComponent<PhotonView>();
 		var light = prefab.GetComponentInChildren<CarLight>(true);
 		light.brakeColor = Color.red;
 		using (EngineHost.Assets())

@@ -1,5 +1,7 @@
 // The host's part, as Unity's scene and prefabs would do it: registers the car prefab, builds the
 // scene of a room's mode from the project's components, and joins a room on the Photon stand-in.
+// Modes: race and drift (0, 1), crown (2, 8), bomb (3, 9), freeplay coins and cops (4, 5), ball (6),
+// carnage (7), and the king's zone (any other mode: no mode of src/ names KingView).
 using System;
 using System.Reflection;
 using ExitGames.Client.Photon;
@@ -14,6 +16,7 @@ public partial class GameScene
 	public UIObject ui;
 	public CarCameras cameras;
 	public GameObject view;
+	public GameObject mapObjects;
 
 	public static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
@@ -23,7 +26,62 @@ public partial class GameScene
 		return go;
 	}
 
-	// The car as its prefab holds it: body trigger, skin parts, four wheels, controllers, light.
+	// A prefab or asset registered for Resources.Load.
+	static GameObject Asset(string path, params Type[] components)
+	{
+		GameObject go;
+		using (EngineHost.Assets())
+			go = new GameObject(path, components);
+		Resources.Register(path, go);
+		return go;
+	}
+
+	static AudioClip Clip(string name)
+	{
+		return AudioClip.Create(name, 44100, 1, 44100, false);
+	}
+
+	static AudioSource Sound(GameObject parent, string name)
+	{
+		var source = Child(parent, name, typeof(AudioSource)).GetComponent<AudioSource>();
+		source.clip = Clip(name);
+		return source;
+	}
+
+	static T Labelled<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name, typeof(UILabel), typeof(T)).GetComponent<T>();
+	}
+
+	static GameObject[] Labels(GameObject parent, string name, int n)
+	{
+		var a = new GameObject[n];
+		for (int i = 0; i < n; i++)
+			a[i] = Child(parent, name + i, typeof(UILabel));
+		return a;
+	}
+
+	static Transform[] Points(string name, int n, Vector3 start, Vector3 step)
+	{
+		var group = Child(null, name);
+		var a = new Transform[n];
+		for (int i = 0; i < n; i++)
+		{
+			a[i] = Child(group, name + i).transform;
+			a[i].position = start + step * i;
+		}
+		return a;
+	}
+
+	static CarCameras MainCamera()
+	{
+		var camera = new GameObject("Main Camera", typeof(Camera), typeof(CarCameras));
+		camera.tag = "MainCamera";
+		return camera.GetComponent<CarCameras>();
+	}
+
+	// The car as its prefab holds it: body trigger linked to the car's view, skin parts, four wheels,
+	// controllers, light, cameras, spikes, bag holder, name label and player line.
 	public static GameObject BuildCar(string name)
 	{
 		GameObject car;
@@ -36,6 +94,7 @@ public partial class GameScene
 			carBody.tag = "carBody";
 			carBody.GetComponent<BoxCollider>().isTrigger = true;
 			carBody.GetComponent<BoxCollider>().size = new Vector3(2, 1.5f, 4);
+			carBody.GetComponent<ColliderDetector>().photonView = car.GetComponent<PhotonView>();
 			var chase = Child(car, "triggerChase", typeof(BoxCollider));
 			chase.GetComponent<BoxCollider>().isTrigger = true;
 			var skin = new CarSkin.Skin { objectsToEnable = new GameObject[6], objectSpawnName = new string[0], objectMaterialName = new string[0], minClearance = 0.1f, maxClearance = 0.3f, clearance = 0.2f };
@@ -80,9 +139,16 @@ public partial class GameScene
 			var light = Child(car, "light", typeof(Light), typeof(CarLight)).GetComponent<CarLight>();
 			light.frontLensFlare = new LensFlare[0];
 			light.rearLensFlare = new LensFlare[0];
+			lerp.carLight = light;
+			lerp.camera = new[] { Child(car, "cameraInside").transform, Child(car, "cameraHood").transform };
+			lerp.potatoBagTransform = Child(car, "bags").transform;
+			lerp.spikes = new GameObject("Spikes", typeof(BoxCollider));
 			lerp.playerNameLabel = new GameObject("nameLabel", typeof(TextMesh));
-			var line = new GameObject("playerLine", typeof(PlayerLine));
-			lerp.playerLine = line;
+			var line = new GameObject("playerLine", typeof(PlayerLine)).GetComponent<PlayerLine>();
+			line.pivot = Child(line.gameObject, "pivot").transform;
+			line.line = Child(line.pivot.gameObject, "line").transform;
+			line.wanted = Child(line.gameObject, "wanted");
+			lerp.playerLine = line.gameObject;
 		}
 		Resources.Register(name, car);
 		return car;
@@ -121,24 +187,44 @@ public partial class GameScene
 	{
 		var s = new GameScene { mode = mode };
 		BuildCar(CarPrefab);
+		using (EngineHost.Assets())
+			Resources.Register("Block", new GameObject("Block", typeof(BoxCollider)));
+		Asset("Game/Crown");
+		Asset("Game/Bomb");
+		Asset("Game/Flame", typeof(ParticleSystem));
+		Asset("PotatoBag/Potato_Bag");
+		for (int i = 1; i <= 14; i++)
+			Asset("PotatoBag/Potato_Bag_" + i);
 
-		var camera = new GameObject("Main Camera", typeof(Camera), typeof(CarCameras));
-		camera.tag = "MainCamera";
-		s.cameras = camera.GetComponent<CarCameras>();
+		s.cameras = MainCamera();
 
 		var uiRoot = new GameObject("UI Root", typeof(UIObject));
-		s.ui = uiRoot.GetComponent<UIObject>();
-		FillUI(s.ui, uiRoot);
-		s.ui.chatGrid.AddComponent<UIGrid>();
-		s.ui.pingIcon.AddComponent<UISprite>();
-		s.ui.playerList.playerLables = new PlayerLable[10];
+		var ui = s.ui = uiRoot.GetComponent<UIObject>();
+		FillUI(ui, uiRoot);
+		ui.chatGrid.AddComponent<UIGrid>();
+		ui.gridFrags.AddComponent<UIGrid>();
+		ui.gridFrags.transform.SetParent(ui.chatPanel.transform, false);
+		ui.gridFrags.SetActive(true);
+		ui.pingIcon.AddComponent<UISprite>();
+		ui.friendAdd.AddComponent<PlayerName>();
+		ui.pointsMenu.tcsBtn.AddComponent<UIButton>();
+		ui.pointsMenu.tcsBtn.AddComponent<UISprite>();
+		foreach (var clip in new[] { "menuOpen", "menuClose" })
+			ui.pointsMenu.menuAnimation.AddClip(new AnimationClip { name = clip }, clip);
+		ui.waitingLabel.AddComponent<UILabel>();
+		ui.waitingLabel.AddComponent<UIButton>();
+		ui.uiComp = Labels(ui.finishMenu, "result", 4);
+		ui.uiLabels = new[] { Labelled<UILocalize>(ui.finishMenu, "myLabel"), Labelled<UILocalize>(ui.finishMenu, "bestLabel") };
+		ui.playerList.playerLables = new PlayerLable[10];
 		for (int i = 0; i < 10; i++)
 		{
-			s.ui.playerList.playerLables[i] = Child(s.ui.playerList.gameObject, "row" + i, typeof(PlayerLable)).GetComponent<PlayerLable>();
-			FillUI(s.ui.playerList.playerLables[i], s.ui.playerList.playerLables[i].gameObject);
+			var row = ui.playerList.playerLables[i] = Child(ui.playerList.gameObject, "row" + i, typeof(PlayerLable), typeof(PlayerName)).GetComponent<PlayerLable>();
+			FillUI(row, row.gameObject);
+			row.name.gameObject.AddComponent<UIButton>();
+			row.scoreGO.AddComponent<UISprite>();
 		}
-		s.ui.chatBox.gameObject.SetActive(true);
-		s.ui.playerSpikesBlock.gameObject.SetActive(true);
+		ui.chatBox.gameObject.SetActive(true);
+		ui.playerSpikesBlock.gameObject.SetActive(true);
 
 		s.carManager = new GameObject("CarManager", typeof(PhotonView), typeof(AudioSource), typeof(ModeController), typeof(PhotonChat), typeof(CarSpawner));
 		s.spawner = s.carManager.GetComponent<CarSpawner>();
@@ -155,21 +241,23 @@ public partial class GameScene
 		}
 		var chat = s.carManager.GetComponent<PhotonChat>();
 		chat.ChatAppId = "local";
-		chat.ChatMsg = new GameObject("chatMsg", typeof(UILabel));
+		chat.ChatMsg = new GameObject("chatMsg", typeof(UILabel), typeof(UIDragScrollView));
 		var ground = new GameObject("Ground", typeof(BoxCollider));
 		ground.GetComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
 		ground.transform.position = new Vector3(0, -0.5f, 0);
 
 		if (mode == 4 || mode == 5)
-			s.view = s.BuildFreeplay(map, points.transform);
+			s.BuildFreeplay(map, points.transform);
+		else
+			s.BuildArena();
 		return s;
 	}
 
 	// FreeplayView shares the manager's object with the chat (it reads GetComponent<PhotonChat>),
 	// and the object itself is the coin's trigger.
-	GameObject BuildFreeplay(int map, Transform spawnGroup)
+	void BuildFreeplay(int map, Transform spawnGroup)
 	{
-		var go = carManager;
+		var go = view = carManager;
 		go.AddComponent<BoxCollider>().isTrigger = true;
 		var v = go.AddComponent<FreeplayView>();
 		v.coin = Child(go, "coin");
@@ -178,10 +266,74 @@ public partial class GameScene
 		v.jerrycanWaypoint = Child(null, "jerrycanWaypoint");
 		foreach (var h in new[] { v.coin, v.jerrycan, v.coinWaypoint, v.jerrycanWaypoint })
 			h.SetActive(false);
-		v.maps = new[] { new FreeplayView.MapConfig { mapID = map, modeID = mode, spawnGroup = spawnGroup, GO = new GameObject[0] } };
 		v.originalGridFragCell = new GameObject("fragCell", typeof(UILabel));
-		v.originalGridNameCell = new GameObject("nameCell", typeof(UILabel));
-		return go;
+		v.originalGridNameCell = new GameObject("nameCell", typeof(UILabel), typeof(PlayerName), typeof(UIButton));
+		v.coinDrop = Clip("coinDrop");
+		v.policeSiren = Clip("policeSiren");
+		v.jerrycanSound = Sound(go, "jerrycanSound");
+		v.pursuitScoreSound = Sound(go, "pursuitScoreSound");
+		mapObjects = Child(null, "mapObjects");
+		mapObjects.SetActive(false);
+		v.maps = new[] { new FreeplayView.MapConfig { mapID = map, modeID = mode, spawnGroup = spawnGroup, GO = new[] { mapObjects } } };
+	}
+
+	// The arena modes' manager: a trigger with its sound, carrying the mode's view.
+	void BuildArena()
+	{
+		view = new GameObject("View", typeof(PhotonView), typeof(AudioSource), typeof(BoxCollider));
+		view.GetComponent<BoxCollider>().isTrigger = true;
+		if (mode == 0 || mode == 1)
+		{
+			var path = Child(null, "Path");
+			foreach (var p in Points("node", 4, new Vector3(0, 0, 200), new Vector3(0, 0, 200)))
+				p.SetParent(path.transform, true);
+			var m = view.AddComponent<GameArcadeManager>();
+			m.point = view;
+			m.waypoint = Child(view, "waypoint");
+			m.spawns = Array.ConvertAll(Points("checkpoint", 5, new Vector3(0, 0, 50), new Vector3(0, 0, 50)), t => t.gameObject);
+		}
+		else if (mode == 2 || mode == 8)
+		{
+			var c = view.AddComponent<CrownView>();
+			c.spawns = Points("crownSpawn", 3, new Vector3(-30, 0.5f, 60), new Vector3(30, 0, 0));
+			c.waypoint = Child(view, "waypoint");
+		}
+		else if (mode == 3 || mode == 9)
+			view.AddComponent<BombView>();
+		else if (mode == 6)
+		{
+			var ball = new GameObject("Ball", typeof(PhotonView), typeof(ChangeOwner));
+			ball.transform.position = new Vector3(0, 0.5f, 120);
+			ball.GetComponent<ChangeOwner>().delay = 2;
+			view.AddComponent<BallView>().ball = ball.GetComponent<ChangeOwner>();
+		}
+		else if (mode == 7)
+		{
+			foreach (var name in new[] { "Minigun", "Rocketlauncher" })
+			{
+				var w = Asset(name, typeof(Weapon));
+				using (EngineHost.Assets())
+					w.GetComponent<Weapon>().movingPart = Child(w, "movingPart");
+			}
+			var v = view.AddComponent<CarnageView>();
+			v.minigunHitSound = AudioClip.Create("minigunHit", 4410, 1, 44100, false);
+			v.bulletSparks = Asset("Game/Sparks", typeof(ParticleSystem));
+			v.carOnFireParticle = Asset("Game/CarOnFire", typeof(ParticleSystem));
+		}
+		else
+		{
+			var k = view.AddComponent<KingView>();
+			k.menu = Child(view, "menu");
+			k.waypoint = Child(view, "waypoint");
+			k.controller = Child(view, "controller");
+			k.waitingLabel = Child(view, "waiting");
+			k.disconnected = Child(view, "disconnected");
+			k.uiComp = Labels(k.menu, "result", 4);
+			k.playerLabels = Array.ConvertAll(Labels(view, "player", 10), g => g.GetComponent<UILabel>());
+			k.myLabels = Array.ConvertAll(Labels(view, "my", 2), g => g.GetComponent<UILabel>());
+			k.menu.SetActive(false);
+			view.transform.position = new Vector3(0, 0.5f, 50);
+		}
 	}
 
 	// Connects and joins (creates) a room of this scene's mode as master client.

@@ -118,7 +118,7 @@ public class CarLight : MonoBehaviour
             {
                 if (SceneManager.GetActiveScene().buildIndex == 13)
                 {
-                    _light.enabled = distanceTocam <= 50f;
+                    _light.enabled = true;
                 } 
                 lensFlare = true;
             }

@@ -122,7 +122,7 @@ public class CarSkin : MonoBehaviour
 			}
 		}
 		// Custom painting is set up only when selectedSkin is zero or negative and
-		// obscuredSelectedSkin is not "19"; otherwise it returns here.
+		// obscuredSelectedSkin is "19"; every other car returns here.
 		if (selectedSkin > 0 || !(obscuredSelectedSkin != "19"))
 		{
 			return;

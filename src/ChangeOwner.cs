@@ -16,12 +16,7 @@ public class ChangeOwner : Photon.MonoBehaviour
 
     void Update()
     {
-        // Nothing to do until BallView hands on the first car.
-        if (listCars.Count == 0)
-        {
-            return;
-        }
-
+        // listCars must not be empty, or this throws every frame.
         LerpCar nearestCar = listCars[0];
 
         float nearestDist = Vector3.Distance(nearestCar.transform.position, transform.position);

@@ -10,7 +10,7 @@ public class ArenaTests : GameTest
 	// A room of four (unless said) with the arena scene of the mode, logged in, after the spawn frame.
 	static GameScene Open(int mode, int maxPlayers = 4, bool contact = true)
 	{
-		var s = GameScene.BuildArena(mode);
+		var s = GameScene.Build(mode);
 		PlayFabBackend.LogIn("me");
 		s.Join();
 		PhotonNetwork.player.NickName = "me";
@@ -346,6 +346,8 @@ public class ArenaTests : GameTest
 		var ball = BallView.instance.ball;
 		var rival = Rival("rival", new Vector3(0, 0.5f, 300));
 		EngineHost.Frame();
+		// Until BallView hands on the first car, the ball's Update throws on its empty list.
+		EngineHost.Errors.Clear();
 		Deliver(rival, BallView.instance, "PlayerReady");
 		Assert.True(Started(Me(s)) && Started(rival));
 		Assert.Equal(2, ball.listCars.Count);

@@ -14,7 +14,7 @@ public class FreeplayTests : GameTest
 	{
 		ObscuredPrefs.SetInt("selectedCar", 0);
 		ObscuredPrefs.SetInt("selectedSkin0", cop ? 5 : 0);
-		var s = GameScene.BuildFreeplayScene(mode);
+		var s = GameScene.Build(mode);
 		s.Join();
 		EngineHost.Frame();
 		return s;
@@ -84,7 +84,7 @@ public class FreeplayTests : GameTest
 	[Fact]
 	public void LateJoinerAsksMasterAndGetsTheCoin()
 	{
-		var s = GameScene.BuildFreeplayScene(4);
+		var s = GameScene.Build(4);
 		s.Join();
 		var master = PhotonServer.AddPlayer("master");
 		PhotonNetwork.SetMasterClient(master);
@@ -99,7 +99,7 @@ public class FreeplayTests : GameTest
 	[Fact]
 	public void PasswordRoomUnderFourPlayersStopsCoinTimer()
 	{
-		var s = GameScene.BuildFreeplayScene(4);
+		var s = GameScene.Build(4);
 		s.Join();
 		PhotonNetwork.room.customProperties["pass"] = "1";
 		PhotonServer.AddPlayer("a");

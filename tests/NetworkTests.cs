@@ -112,7 +112,7 @@ public class NetworkTests : GameTest
 	[Fact]
 	public void RemoteNameLabelTakesTeamColourInTeamModes()
 	{
-		GameScene.BuildArena(9).Join();
+		GameScene.Build(9).Join();
 		EngineHost.Play(0.04f);
 		var red = GameScene.NetRemoteCar("Red", new Vector3(0, 0.5f, 50), new Hashtable { { "team", (byte)1 } });
 		var blue = GameScene.NetRemoteCar("Blue", new Vector3(20, 0.5f, 50), new Hashtable { { "team", (byte)2 } });
@@ -123,7 +123,7 @@ public class NetworkTests : GameTest
 	[Fact]
 	public void J22_LapProgressAndCountersGoToOthers()
 	{
-		var scene = GameScene.BuildArena(0);
+		var scene = GameScene.Build(0);
 		scene.Join();
 		EngineHost.Play(0.04f);
 		var car = scene.Car;

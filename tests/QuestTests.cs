@@ -10,7 +10,7 @@ public class QuestTests : GameTest
 	// Builds a room's scene with a quest's objects, joins and plays the spawn frame and the car's first.
 	static GameScene Quest(Action build, int mode = 4)
 	{
-		var scene = GameScene.BuildFreeplayScene(mode);
+		var scene = GameScene.Build(mode);
 		build();
 		scene.Join();
 		EngineHost.Frame();

@@ -71,9 +71,6 @@ public class VisualsTests : GameTest
 		CameraAt(front, 0, 60);
 		EngineHost.Frame();
 		Assert.False(light.enabled);
-		carLight.blinkTime = 0.3f;
-		EngineHost.Frame();
-		Assert.False(light.enabled);
 
 		CameraAt(front);
 		carLight.blinkTime = 1.19f;

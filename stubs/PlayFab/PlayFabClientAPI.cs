@@ -23,7 +23,6 @@ namespace PlayFab
         public PlayFabErrorCode Error;
         public string ErrorMessage;
 
-        public string GenerateErrorReport() { return Error + ": " + ErrorMessage; }
     }
 
     public static class PlayFabClientAPI

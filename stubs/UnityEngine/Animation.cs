@@ -97,7 +97,6 @@ namespace UnityEngine
         public float normalizedTime;
         public float length;
         internal string name;
-        public bool IsName(string name) { return this.name == name; }
     }
 
     // States and their lengths come from the host (AddState); the first added state plays from the start.

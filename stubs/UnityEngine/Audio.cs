@@ -31,7 +31,6 @@ namespace UnityEngine
         public float panStereo;
         public float spatialBlend;
         public bool loop;
-        public bool mute;
 
         public AudioClip clip { get { return _clip; } set { _clip = value; started = false; } }
 

@@ -104,8 +104,6 @@ namespace UnityEngine
             return methods[key] = best;
         }
 
-        internal bool HasMethod(string name) { return FindMethod(GetType(), name, false) != null; }
-
         // Calls a message method by reflection; exceptions are logged and collected as Unity would (see EngineHost.Errors).
         internal bool Call(string name, object arg = null, bool withArg = false)
         {

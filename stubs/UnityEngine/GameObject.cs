@@ -212,8 +212,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return scene.FirstOrDefault(g => g.activeInHierarchy && g.m_tag == tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return scene.Where(g => g.activeInHierarchy && g.m_tag == tag).ToArray(); }
     }
 }

@@ -42,11 +42,6 @@ namespace UnityEngine
             if (!isKinematic) velocity += Change(force, mode, mass);
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(transform.TransformDirection(force), mode);
-        }
-
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             if (!isKinematic) angularVelocity += Change(torque, mode, mass);
@@ -57,7 +52,6 @@ namespace UnityEngine
 
         public void Sleep() { _velocity = Vector3.zero; _angularVelocity = Vector3.zero; sleeping = true; }
         public bool IsSleeping() { return sleeping; }
-        public void WakeUp() { sleeping = false; }
 
         internal static void StepAll(float dt)
         {
@@ -145,11 +139,6 @@ namespace UnityEngine
         {
             var key = layer1 < layer2 ? (layer1, layer2) : (layer2, layer1);
             if (ignore) ignored.Add(key); else ignored.Remove(key);
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return ignored.Contains(layer1 < layer2 ? (layer1, layer2) : (layer2, layer1));
         }
 
         static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction q)

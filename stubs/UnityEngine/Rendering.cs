@@ -171,26 +171,10 @@ namespace UnityEngine
             if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = Store(color);
         }
 
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-
         public void SetPixels(Color[] colors)
         {
             if (colors.Length != pixels.Length) throw new ArgumentException("SetPixels: array size does not match the texture");
             for (int i = 0; i < colors.Length; i++) pixels[i] = Store(colors[i]);
-        }
-
-        public Color32[] GetPixels32()
-        {
-            Color32[] r = new Color32[pixels.Length];
-            for (int i = 0; i < r.Length; i++) r[i] = pixels[i];
-            return r;
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            Color[] c = new Color[colors.Length];
-            for (int i = 0; i < c.Length; i++) c[i] = colors[i];
-            SetPixels(c);
         }
 
         // Pixels live in memory only, so there is nothing to upload.
@@ -314,8 +298,6 @@ namespace UnityEngine
         int[] tris = new int[0];
 
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
-        public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
-        public int[] triangles { get { return (int[])tris.Clone(); } set { tris = (int[])value.Clone(); } }
         internal MeshFilter owner;
 
         internal Mesh Copy()

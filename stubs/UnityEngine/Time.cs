@@ -16,10 +16,8 @@ namespace UnityEngine
         internal static double timeExact => inFixed ? fixedTime_ : time_;
         public static float deltaTime => inFixed ? fixedDeltaTime : delta;
         public static float unscaledDeltaTime => unscaledDelta;
-        public static float unscaledTime => (float)unscaled;
         public static float fixedTime => (float)fixedTime_;
         public static float realtimeSinceStartup => (float)unscaled;
-        public static float timeSinceLevelLoad => (float)(time_ - levelStart);
 
         internal static double nextFrameTime(float dt) { return time_ + dt * timeScale; }
         internal static double fixedTimeExact => fixedTime_;

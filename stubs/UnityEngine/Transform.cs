@@ -58,18 +58,6 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) { return children[index]; }
-        public int GetSiblingIndex() { return m_parent != null ? m_parent.children.IndexOf(this) : 0; }
-        public void SetSiblingIndex(int index)
-        {
-            if (m_parent == null) return;
-            var list = m_parent.children;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public Transform Find(string path)
@@ -85,12 +73,10 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) { return Find(path); }
 
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
         public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = Quaternion.Normalize(value); } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-        public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -122,8 +108,6 @@ namespace UnityEngine
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 
         public void Translate(Vector3 t) { Translate(t, Space.Self); }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
@@ -144,12 +128,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) axis = TransformDirection(axis);
             rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
