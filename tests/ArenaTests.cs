@@ -185,6 +185,7 @@ public class ArenaTests : GameTest
 		me.trigger.SendMessage("OnTriggerEnter", rival.trigger);
 		Assert.Same(rival, crown.ownerCar);
 		EngineHost.Play(5.1f);
+		Assert.Same(rival, crown.listCars[0]);
 		me.trigger.SendMessage("OnTriggerEnter", rival.trigger);
 		Assert.Same(me, crown.ownerCar);
 		Assert.Equal(5f, (float)rival.timeWaitCrown);
@@ -232,6 +233,7 @@ public class ArenaTests : GameTest
 		Deliver(mate, mate, "SyncTime", 230f);
 		s.view.SendMessage("OnTriggerEnter", Me(s).trigger);
 		EngineHost.Play(9.5f, 0.1f);
+		Assert.Equal(new[] { mate, Me(s), rival }, crown.listCars);
 		Assert.False(UIObject.instance.finishMenu.activeSelf);
 		EngineHost.Play(1, 0.1f);
 		Assert.True(UIObject.instance.finishMenu.activeSelf);
@@ -313,8 +315,13 @@ public class ArenaTests : GameTest
 		var rival = Rival("rival", new Vector3(10, 0.5f, 100));
 		EngineHost.Play(0.1f);
 		var me = Me(s);
+		Assert.False(Started(me));
+		Deliver(rival, carnage, "PlayerReady");
+		Assert.True(Started(me) && Started(rival));
 		Assert.Equal(100, me.currentPathObj);
 		Vector3 cam = CarCameras.instance.transform.position;
+		EngineHost.Frame();
+		Assert.Equal(cam, CarCameras.instance.transform.position);
 		Deliver(rival, me, "MakeMinigunDamage", new Vector3(0.5f, 0, 0));
 		Assert.Equal(95, me.currentPathObj);
 		Assert.Same(rival.photonView.owner, carnage.lastDamage);
@@ -344,19 +351,25 @@ public class ArenaTests : GameTest
 	{
 		var s = Open(6);
 		var ball = BallView.instance.ball;
-		var rival = Rival("rival", new Vector3(0, 0.5f, 300));
+		var rival = Rival("rival", new Vector3(0, 0.5f, 125));
 		EngineHost.Frame();
 		// Until BallView hands on the first car, the ball's Update throws on its empty list.
-		EngineHost.Errors.Clear();
+		EngineHost.Errors.RemoveAll(e => e.StackTrace.Contains("ChangeOwner.Update"));
 		Deliver(rival, BallView.instance, "PlayerReady");
 		Assert.True(Started(Me(s)) && Started(rival));
 		Assert.Equal(2, ball.listCars.Count);
 		ball.photonView.TransferOwnership(rival.photonView.ownerId);
-		Deliver(rival, ball, "OwnerChanged");
+		EngineHost.Play(3);
+		Assert.Same(rival.photonView.owner, ball.photonView.owner);
+		Me(s).transform.position = new Vector3(0, 0.5f, 118);
+		EngineHost.Frame();
+		Assert.True(ball.photonView.isMine);
+		Assert.Contains(PhotonServer.BufferedRpcs, r => r.Method == "OwnerChanged");
+		// The rival's client takes it back: our own buffered OwnerChanged holds us off for 2 s.
+		ball.photonView.TransferOwnership(rival.photonView.ownerId);
 		EngineHost.Play(1.9f);
 		Assert.Same(rival.photonView.owner, ball.photonView.owner);
 		EngineHost.Play(0.2f);
 		Assert.True(ball.photonView.isMine);
-		Assert.Contains(PhotonServer.BufferedRpcs, r => r.Method == "OwnerChanged");
 	}
 }

@@ -46,13 +46,28 @@ public class FreeplayTests : GameTest
 
 	static FreeplayLable Label => UIObject.instance.freeplayLable;
 
+	// Another map's or mode's config, with one spawn and its objects off.
+	static FreeplayView.MapConfig Decoy(int map, int mode)
+	{
+		var group = new GameObject("decoy");
+		new GameObject("spawn").transform.parent = group.transform;
+		var go = new GameObject("objects");
+		go.SetActive(false);
+		return new FreeplayView.MapConfig { mapID = map, modeID = mode, spawnGroup = group.transform, GO = new[] { go } };
+	}
+
 	[Fact]
 	public void J17_CoinSpawnsOnTimerAndPickupPaysScoreAndMoney()
 	{
 		PlayFabBackend.LogIn("me");
-		var s = Enter(4);
-		var v = FreeplayView.instance;
+		var s = GameScene.Build(4);
+		var v = s.view.GetComponent<FreeplayView>();
+		var decoys = new[] { Decoy(1, 5), Decoy(2, 4) };
+		v.maps = v.maps.Concat(decoys).ToArray();
+		s.Join();
+		EngineHost.Frame();
 		Assert.True(s.mapObjects.activeSelf);
+		Assert.All(decoys, d => Assert.False(d.GO[0].activeSelf));
 		Assert.Equal(v.maps[0].spawnGroup.GetComponentsInChildren<Transform>().Skip(1), v.spawns);
 		EngineHost.Play(29);
 		Assert.False(v.coin.activeSelf);
@@ -185,7 +200,13 @@ public class FreeplayTests : GameTest
 		Assert.Equal("300", Label.money.text);
 		Assert.Equal(1, ObscuredPrefs.GetInt("totalbandit"));
 		Assert.Equal(1, s.Car.GetComponent<LerpCar>().currentPathObj);
-		Assert.Equal(1 - 10.1f / 70, bar.localScale.x, 2);
+		// The next point takes 10 × 2 s.
+		Drive(s, 19.7f, 40);
+		Assert.Equal("1", Label.score.text);
+		Drive(s, 0.5f, 40);
+		Assert.Equal("2", Label.score.text);
+		Assert.Equal("900", Label.money.text);
+		Assert.Equal(1 - 30.3f / 70, bar.localScale.x, 2);
 
 		Assert.True(v.jerrycan.activeSelf);
 		s.view.SendMessage("OnTriggerEnter", s.Car.GetComponent<LerpCar>().trigger);
@@ -227,6 +248,7 @@ public class FreeplayTests : GameTest
 		for (int i = 0; i < 299; i++)
 			EngineHost.Frame(1);
 		Assert.True(PhotonNetwork.connected);
+		Assert.Empty(EngineHost.Errors);
 		EngineHost.Frame(1);
 		EngineHost.Frame(1);
 		Assert.False(PhotonNetwork.connected);
@@ -255,7 +277,8 @@ public class FreeplayTests : GameTest
 		Assert.True(v.menu.activeSelf);
 		Assert.False(v.point.activeSelf);
 		Assert.False(v.waypoint.activeSelf);
-		EngineHost.Frame();
+		// The run stays stopped: played on, the time and points stay put.
+		EngineHost.Play(5);
 		Assert.True(v.controller == null);
 		Assert.Equal("Time 0:15", v.myLabels[0].text);
 		Assert.Equal("Points 5 / 5", v.myLabels[1].text);

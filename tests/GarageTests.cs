@@ -21,6 +21,8 @@ public class GarageTests : GameTest
 			Environment.SetEnvironmentVariable("GAME_WEB_HOST", null);
 		}
 		PaintCanvas.boughtSkins.Clear();
+		CarSelect.decalSize = 0.5f;
+		CarSelect.decalRotation = 0;
 		files.Add(Saved);
 		files.Add(NativeGallery.LastSavedPath);
 		foreach (var f in files)
@@ -163,6 +165,7 @@ public class GarageTests : GameTest
 		Assert.Equal(1, ObscuredPrefs.GetInt("0intake"));
 		t.selectedGlushak = 1;
 		t.BuyGlushak();
+		Assert.Equal(1, ObscuredPrefs.GetInt("0exhaust"));
 		t.selectedSpoiler = 2;
 		t.BuySpoiler();
 		Assert.Equal(2, ObscuredPrefs.GetInt("0spoiler"));
@@ -258,11 +261,15 @@ public class GarageTests : GameTest
 		var c = Custom(Garage());
 		var tex = (Texture2D)BodyTex(c);
 		c.paintColor = Color.white;
+		CarSelect.decalSize = 0.25f;
+		CarSelect.decalRotation = 45;
 		c.PreviewDecal(0, 0);
 		Color painted = tex.GetPixel(32, 32);
 		Assert.True(painted.b > 0.7f && painted.r < 0.3f);
-		Assert.True(tex.GetPixel(44, 27).b > 0.7f);
-		Assert.Equal(0.5f, tex.GetPixel(52, 27).b, 3);
+		// a 16-texel square around (32, 27) turned 45°: reaches 9 texels right, not 13, nor 7 up and right
+		Assert.True(tex.GetPixel(41, 27).b > 0.7f);
+		Assert.Equal(0.5f, tex.GetPixel(45, 27).b, 3);
+		Assert.Equal(0.5f, tex.GetPixel(39, 34).b, 3);
 		c.PreviewDecal(0, 0);
 		Assert.Equal(painted, tex.GetPixel(32, 32));
 		c.Undo();
@@ -405,13 +412,16 @@ public class GarageTests : GameTest
 	public void OnlineManagerKeepsQuietWithin12HoursAndCloseGoesBack()
 	{
 		var g = Updater(Epoch() - 43000);
+		var recent = g.online;
 		Wait(30);
-		Assert.False(g.online.updater.activeSelf);
-		Assert.True(g.online.menu.activeSelf);
-
 		ObscuredPrefs.SetInt("latestVersionNotification", Epoch() - 43300);
+		var same = g.AddUpdateCheck(2.5f);
 		var om = g.AddUpdateCheck(2.4f);
+		// the newer check showing is the sign the version file came back to the others too
 		Until(() => om.updater.activeSelf);
+		Wait(5);
+		Assert.False(recent.updater.activeSelf || same.updater.activeSelf);
+		Assert.True(recent.menu.activeSelf && same.menu.activeSelf);
 		om.CloseUpdateMenu();
 		Assert.True(om.menu.activeSelf);
 		Assert.False(om.updater.activeSelf);

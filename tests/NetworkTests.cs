@@ -128,7 +128,10 @@ public class NetworkTests : GameTest
 		EngineHost.Play(0.04f);
 		var car = scene.Car;
 		var lerp = car.GetComponent<LerpCar>();
-		car.transform.position = lerp.path[0].position + new Vector3(0, 0.5f, -45);
+		car.transform.position = lerp.path[0].position + new Vector3(0, 0.5f, -51);
+		EngineHost.Frame();
+		Assert.Equal((0, null), (lerp.currentPathObj, Sent("SetPath")));
+		car.transform.position = lerp.path[0].position + new Vector3(0, 0.5f, -49);
 		EngineHost.Frame();
 		Assert.Equal((0, 1), (lerp.currentLap, lerp.currentPathObj));
 		var sent = Sent("SetPath");
@@ -174,10 +177,11 @@ public class NetworkTests : GameTest
 		Assert.False(rear.leftWheel.tirePuncture || rear.rightWheel.tirePuncture);
 
 		// The remote copies of the car swap too.
-		var copy = GameScene.NetRemoteCar("Bob", new Vector3(0, 0.5f, 50)).GetComponent<PhotonView>();
+		var copy = GameScene.NetRemoteCar("Bob", new Vector3(0, 0.5f, 50), new Hashtable { { "plate", "B2" }, { "region", "99" } }).GetComponent<PhotonView>();
 		EngineHost.Frame();
 		PhotonServer.DeliverRpc(copy.owner, copy, "SetNewSkinRPC", 1);
-		Assert.True(copy.GetComponent<CarSkin>().skins[1].objectsToEnable[0].activeSelf);
+		var copySkin = copy.GetComponent<CarSkin>().skins[1];
+		Assert.Equal((true, "B2"), (copySkin.objectsToEnable[0].activeSelf, copySkin.plates.plateF.GetComponent<TextMesh>().text));
 	}
 
 	[Fact]
@@ -287,7 +291,7 @@ public class NetworkTests : GameTest
 		Input.SetKey(KeyCode.UpArrow, true);
 		Input.SetTouches(T(0.1f, 0.8f), T(0.75f, 0.2f));
 		EngineHost.Frame();
-		Assert.Equal(0, wheel.throttleInput + arrows.throttleInput + arrows.steerInput + arrows.brakeInput);
+		Assert.Equal((0f, 0f, 0f, 0f), (wheel.throttleInput, arrows.throttleInput, arrows.steerInput, arrows.brakeInput));
 		wheel.gameStarted = arrows.gameStarted = true;
 		EngineHost.Frame();
 		Assert.Equal((1f, -1f, 1f, 1f, 0f, 1f), (arrows.throttleInput, arrows.steerInput, arrows.brakeInput, wheel.throttleInput, wheel.steerInput, wheel.brakeInput));
@@ -323,8 +327,10 @@ public class NetworkTests : GameTest
 		var net = car.GetComponent<PhotonCarConroller>();
 		net.nowThrottle = 0.6f;
 		net.nowSteer = -0.3f;
+		net.nowBrake = 0.2f;
+		net.nowHandbrake = 1;
 		Input.SetTouches();
 		EngineHost.Frame();
-		Assert.Equal((0.6f, -0.3f), (net.throttleInput, net.steerInput));
+		Assert.Equal((0.6f, -0.3f, 0.2f, 1f), (net.throttleInput, net.steerInput, net.brakeInput, net.handbrakeInput));
 	}
 }

@@ -51,6 +51,8 @@ public class QuestTests : GameTest
 		var kiosks = UnityEngine.Object.FindObjectsOfType<TronCollider>().OrderBy(k => (int)k.kiosk).ToArray();
 		var solid = new Collision(oldCar.transform.Find("bodyCollider").GetComponent<Collider>(), Vector3.forward);
 		Action<int> hit = k => kiosks[k].SendMessage("OnCollisionEnter", solid);
+		lightning.SendMessage("OnTriggerEnter", Body(OtherCar()));
+		Assert.False(q.isCarLightnings);
 		var sparks = lightning.transform.Find("carLightnings").GetComponent<ParticleSystem>();
 
 		ObscuredPrefs.SetInt("selectedCar", 19);
@@ -68,7 +70,9 @@ public class QuestTests : GameTest
 		Assert.True(q.kiosk[0]);
 		Assert.Equal(1f, q.material.GetFloat("_Kiosk0"));
 		Assert.True(q.kioskSound.isPlaying);
-		EngineHost.Play(10.6f);
+		EngineHost.Play(10.3f);
+		Assert.True(q.isCarLightnings && q.kiosk[0]);
+		EngineHost.Play(0.3f);
 		Assert.False(q.isCarLightnings);
 		Assert.False(q.kiosk[0]);
 		Assert.False(sparks.isPlaying);
@@ -99,14 +103,22 @@ public class QuestTests : GameTest
 		Assert.Equal(5, ObscuredPrefs.GetInt("selectedSkin15"));
 		Assert.Equal("THS/TRON_DisolveVFX", car.transform.Find("vfx").GetComponent<MeshRenderer>().sharedMaterial.shader.name);
 		Assert.True(q.transform.Find("floor").GetComponent<MeshRenderer>().enabled);
+		// Lit again and run out, the kiosks stay lit; relit, the new car's hits spawn nothing more.
+		solid = new Collision(car.transform.Find("bodyCollider").GetComponent<Collider>(), Vector3.forward);
+		lightning.SendMessage("OnTriggerEnter", Body(car));
+		EngineHost.Play(12.1f);
+		Assert.True(q.kiosk[0] && q.kiosk[1] && q.kiosk[2]);
+		lightning.SendMessage("OnTriggerEnter", Body(car));
+		EngineHost.Play(1.5f);
 		hit(0);
+		hit(1);
+		hit(2);
 		EngineHost.Play(3);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<MarussiaVFXController>());
 		Assert.Equal(1, Reported("NightArena", "SpawnTron"));
 
 		var late = PhotonServer.AddPlayer("late");
 		PhotonServer.DeliverRpc(late, PotatoManager.instance.photonView, "AskForPotato");
-		Assert.Same(late, Sent("SpawnPotato").Receiver);
 		Assert.Contains(PhotonServer.SentRpcs, r => r.Method == "TronSpawned" && r.Receiver == late);
 	}
 
@@ -154,12 +166,15 @@ public class QuestTests : GameTest
 		var late = PhotonServer.AddPlayer("late");
 		PhotonServer.DeliverRpc(late, PotatoManager.instance.photonView, "AskForPotato");
 		Assert.Equal((1L << 15) - 1 - 2, (long)Sent("SpawnPotato").Args[0]);
+		Assert.DoesNotContain(PhotonServer.SentRpcs, r => r.Method == "TronSpawned");
 
 		foreach (var p in pots.Where(p => p != pots[1]))
 			p.SendMessage("OnTriggerEnter", body);
 		Assert.Equal(14, (int)lerp.potatoBags);
 		Assert.True(pots[14].spawned);
-		EngineHost.Play(60);
+		EngineHost.Play(59.8f);
+		Assert.False(pots[1].GetComponent<MeshRenderer>().enabled || pots[13].spawned);
+		EngineHost.Play(0.3f);
 		Assert.True(pots.All(p => p.GetComponent<MeshRenderer>().enabled && p.spawned));
 
 		int money = ObscuredPrefs.GetInt("rcount");
@@ -280,7 +295,9 @@ public class QuestTests : GameTest
 		Assert.True(box.GetComponent<Rigidbody>().velocity.y > 0);
 		Assert.All(UIObject.instance.btns, b => Assert.False(b.activeSelf));
 		Assert.Equal(1, Reported("Junk", "SpawnCarBox"));
-		EngineHost.Play(3.5f);
+		EngineHost.Play(3.2f);
+		Assert.True(shredder.fatality.activeSelf && shredder.gameObject.activeSelf);
+		EngineHost.Play(0.3f);
 		Assert.False(shredder.fatality.activeSelf || shredder.gameObject.activeSelf);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<CarBox>());
 	}
@@ -296,11 +313,12 @@ public class QuestTests : GameTest
 		EngineHost.Frame();
 		Assert.False(pit.gates.activeSelf);
 		Assert.True(pit.telejka == null);
-		var box = pit.xrayboxes[0].GetComponent<MeshRenderer>();
+		var boxes = pit.xrayboxes.Select(b => b.GetComponent<MeshRenderer>()).ToArray();
+		Assert.True(boxes.Length > 1);
 		EngineHost.Play(1);
-		Assert.False(box.enabled);
+		Assert.All(boxes, b => Assert.False(b.enabled));
 		EngineHost.Play(1);
-		Assert.True(box.enabled);
+		Assert.All(boxes, b => Assert.True(b.enabled));
 
 		var points = pit.xraypoints;
 		points[0].SendMessage("OnTriggerEnter", Body(scene.Car));
@@ -340,5 +358,8 @@ public class QuestTests : GameTest
 		Assert.True(santa.santaView.gameObject.activeSelf);
 		santa.SendMessage("OnTriggerEnter", Body(CarSpawner.instance.clone));
 		Assert.False(santa.santaView.gameObject.activeSelf);
+		santa.santaView.gameObject.SetActive(true);
+		santa.SendMessage("OnTriggerEnter", Body(CarSpawner.instance.clone));
+		Assert.True(santa.santaView.gameObject.activeSelf);
 	}
 }

@@ -22,7 +22,7 @@ public class SessionTests : GameTest
 		s.Join(map);
 		PhotonNetwork.player.SetCustomProperties(new Hashtable { { "handle", handle } });
 		Frame();
-		// Mode 6: the ball's ChangeOwner throws on its empty list until the car's Start (the next frame) hands the car on.
+		// Mode 6: the ball's ChangeOwner throws until the car's Start (next frame) hands it the car.
 		Errors.RemoveAll(e => e.StackTrace.Contains("ChangeOwner.Update"));
 		return s.spawner;
 	}
@@ -37,14 +37,16 @@ public class SessionTests : GameTest
 	[Fact]
 	public void J01_SpawnsSelectedCarWithCooldownsFromPrefs()
 	{
-		ObscuredPrefs.SetInt("selectedCar", 0);
-		ObscuredPrefs.SetInt("selectedSkin0", 0);
-		ObscuredPrefs.SetInt(GameScene.CarPrefab + "0spikescd", 3);
-		ObscuredPrefs.SetInt(GameScene.CarPrefab + "0blockcd", 3);
+		ObscuredPrefs.SetInt("selectedCar", 1);
+		ObscuredPrefs.SetInt("startPlace", 5);
+		GameScene.BuildCar("LADA_Priora");
+		ObscuredPrefs.SetInt("LADA_Priora0spikescd", 3);
+		ObscuredPrefs.SetInt("LADA_Priora0blockcd", 3);
 		var scene = Spawn(4);
 		var car = scene.Car;
-		Assert.True(car.GetComponent<PhotonView>().isMine);
-		Assert.Contains(scene.spawner.respawnPosition, p => p.transform.position == car.transform.position);
+		Assert.True(car.GetComponent<PhotonView>().isMine && car.name.StartsWith("LADA_Priora"));
+		// Mode 4 ignores startPlace 5: random point 1 with the test's seed.
+		Assert.Equal((scene.spawner.respawnPosition[1].transform.position, car.transform.position), (car.transform.position, scene.spawner.resetPosition));
 		Assert.Same(car.transform, CarCameras.instance.target);
 		Assert.Same(UI.setTouchThrottle, car.GetComponent<MobileArrowCarController>().throttleButton.texture);
 		Assert.Same(UI.setWheelWheel, car.GetComponent<WheelCarController>().wheelButton);
@@ -143,11 +145,11 @@ public class SessionTests : GameTest
 		Assert.Equal(10, ObscuredPrefs.GetInt("monthdistance"));
 	}
 
-	// 20 m/s at the given angle to the car's heading, all wheels on the ground.
-	static void Slide(CarSpawner sp, float angle, float seconds)
+	// At the given angle to the car's heading; y 0: all wheels down.
+	static void Slide(CarSpawner sp, float angle, float seconds, float speed = 20, float y = 0)
 	{
-		sp.clone.transform.position = new Vector3(0, 0, -100);
-		sp.clone.GetComponent<Rigidbody>().velocity = Quaternion.Euler(0, angle, 0) * new Vector3(0, 0, 20);
+		sp.clone.transform.position = new Vector3(0, y, -100);
+		sp.clone.GetComponent<Rigidbody>().velocity = Quaternion.Euler(0, angle, 0) * new Vector3(0, 0, speed);
 		Play(seconds);
 	}
 
@@ -157,8 +159,12 @@ public class SessionTests : GameTest
 		var sp = Session(1);
 		var drift = UI.driftUI;
 		int Score() => PhotonNetwork.player.GetScore();
+		drift.scoreAnimation.clip = new AnimationClip { name = "fly" };
 		sp.DriftFail();
-		Assert.Equal(0, Score());
+		Assert.False(drift.scoreAnimation.isPlaying);
+		Slide(sp, 30, 1, 9);
+		Slide(sp, 30, 0.3f, 20, 3);
+		Assert.Equal((0, "0"), (Score(), drift.scoreLabel.text));
 		Slide(sp, 30, 5);
 		Assert.Equal("60", drift.scoreLabel.text);
 		Assert.True(drift.comboReady.activeSelf);
@@ -278,7 +284,8 @@ public class SessionTests : GameTest
 		body.velocity = Vector3.zero;
 		Play(0.1f);
 		var other = new GameObject("otherCar", typeof(BoxCollider)) { layer = 18 };
-		other.transform.position = sp.clone.transform.position - sp.clone.transform.forward * 3.5f;
+		// Layer 0 is outside the mask 266240: it never blocks.
+		new GameObject("wall", typeof(BoxCollider)).transform.position = other.transform.position = sp.clone.transform.position - sp.clone.transform.forward * 3.5f;
 		sp.ThrowSpikes();
 		Assert.Equal((0, 2), (Count("Block(Clone)"), tools.blocksCount));
 		UnityEngine.Object.Destroy(other);
@@ -298,6 +305,7 @@ public class SessionTests : GameTest
 		var car = sp.clone;
 		var tcs = UI.pointsMenu.tcsBtn.GetComponent<UISprite>();
 		Assert.Equal(0.004f, UI.points.color.a);
+		Assert.All(car.GetComponents<CarController>().Where(c => !(c is PhotonCarConroller)), c => Assert.True(c.TCS && c.ESP));
 		Assert.Equal((1.15f, "TCSOn"), ((float)Math.Round(car.GetComponent<Axles>().rearAxle.rightWheel.sidewaysGripFactor, 4), tcs.spriteName));
 		sp.SwitchTCS();
 		Assert.DoesNotContain(car.GetComponents<CarController>(), c => c.TCS || c.ESP);
@@ -337,12 +345,13 @@ public class SessionTests : GameTest
 			Assert.Equal(shot.EncodeToJPG(), VkApi.WallPosts.Single().photo);
 	}
 
-	// A freeplay room with a remote player Bob.
-	static void JoinWithBob()
+	// A room (freeplay unless said) with a remote player Bob; close room hidden as in the scene.
+	static void JoinWithBob(int mode = 4)
 	{
 		LogIn("me");
 		ObscuredPrefs.SetString("PlayFabId", "me");
-		Session(4);
+		Session(mode);
+		UI.closeRoomButton.gameObject.SetActive(false);
 		PhotonNetwork.player.UserId = "me";
 		var bob = PhotonServer.AddPlayer("Bob", new Hashtable { { "turbo", false } });
 		bob.UserId = "bob";
@@ -380,6 +389,15 @@ public class SessionTests : GameTest
 		Assert.Contains("I added a new friend: Bob", Chat());
 		Click(UI.friendAddButton);
 		Assert.Equal("You are already friends.", UI.friendAddName.text);
+	}
+
+	[Fact]
+	public void PlayersMenu_CrownRowOpensDialogWithoutCloseRoom()
+	{
+		ObscuredPrefs.SetBool("isModerator", true);
+		JoinWithBob(2);
+		Click(UI.playerList.playerLables.First(r => r.GetComponent<PlayerName>().playerID == "bob").name);
+		Assert.Equal((true, true, false), (UI.friendAdd.activeSelf, UI.banUserButton.gameObject.activeSelf, UI.closeRoomButton.gameObject.activeSelf));
 	}
 
 	[Fact]

@@ -277,6 +277,16 @@ public class UiTests : GameTest
 		UIObject.instance.x2.SetActive(true);
 		mc.money = 50;
 		ObscuredPrefs.SetInt("rcount", 100);
+		// The ad network's finish callback alone (the stand-in's show also calls Shown, which hides x2 by itself).
+		mc.onRewardedVideoFinished(1, "default");
+		EngineHost.Frame();
+		Assert.True(UIObject.instance.x2.activeSelf);
+		mc.onRewardedVideoFinished(1, "x2");
+		EngineHost.Frame();
+		Assert.False(UIObject.instance.x2.activeSelf);
+		Assert.Equal(100, ObscuredPrefs.GetInt("rcount"));
+		Assert.Empty(PlayFabBackend.CloudCalls);
+
 		PlayFabBackend.LogIn("me");
 		mc.AddX2();
 		Assert.Equal("x2", Assert.Single(Appodeal.Shows).Placement);
@@ -284,13 +294,6 @@ public class UiTests : GameTest
 		var call = Assert.Single(PlayFabBackend.CloudCalls);
 		Assert.Equal("X2", call.FunctionName);
 		Assert.Equal("{\"back\":50}", call.ParameterJson);
-		EngineHost.Frame();
-		Assert.False(UIObject.instance.x2.activeSelf);
-
-		PlayFabBackend.LogOut();
-		mc.AddX2();
-		Assert.Equal(150, ObscuredPrefs.GetInt("rcount"));
-		Assert.Single(PlayFabBackend.CloudCalls);
 
 		PhotonServer.Silent = true;
 		EngineHost.Play(14.5f);

@@ -56,6 +56,8 @@ public class VisualsTests : GameTest
 		Assert.Equal(Color.red, rear.color);
 		Assert.Equal(0, front.brightness);
 		input.brake = 0;
+		CameraAt(rear);
+		Assert.Equal(0.175f * 5, rear.brightness, 3);
 		input.reverse = true;
 		CameraAt(rear);
 		Assert.Equal(0.175f * 10, rear.brightness, 3);
@@ -67,6 +69,8 @@ public class VisualsTests : GameTest
 		wall.SetActive(false);
 		CameraAt(front);
 		Assert.Equal(0.175f * 15, front.brightness, 3);
+		CameraAt(rear, 120);
+		Assert.Equal(0, rear.brightness);
 
 		CameraAt(front, 0, 60);
 		EngineHost.Frame();
@@ -95,11 +99,16 @@ public class VisualsTests : GameTest
 		}
 		var carLight = other.GetComponentInChildren<CarLight>();
 		LensFlare front = carLight.frontLensFlare[0], rear = carLight.rearLensFlare[0];
-		other.GetComponent<PhotonCarConroller>().brake = 1;
+		other.GetComponent<PhotonCarConroller>().brake = 0.5f;
 		CameraAt(front);
 		Assert.Equal(0, front.brightness);
 		CameraAt(rear);
-		Assert.Equal(0.175f * 15, rear.brightness, 3);
+		Assert.Equal(0.175f * 10, rear.brightness, 3);
+		mine.GetComponent<MobileArrowCarController>().brake = 1; // upravlenie 1 when unset
+		LensFlare myRear = mine.GetComponentInChildren<CarLight>().rearLensFlare[0];
+		CameraAt(myRear);
+		Assert.Equal(0.175f * 15, myRear.brightness, 3);
+		CameraAt(rear);
 
 		int refreshes = 0;
 		for (float last = rear.brightness, i = 0; i < 50; i++)
@@ -213,29 +222,31 @@ public class VisualsTests : GameTest
 	[Fact]
 	public void J42_CarCamerasFollowShakeAndLayerDistances()
 	{
+		CameraEffect.CameraFX = null;
 		var cam = Prop<CarCameras>("Main Camera", typeof(Camera), typeof(LODcam));
 		cam.tag = "MainCamera";
 		cam.GetComponent<LODcam>().lodDistances[17] = 80;
 		cam.target = GameScene.Child(null, "car").transform;
 		cam.target.rotation = Quaternion.Euler(0, 90, 0);
+		(cam.distance, cam.height) = (8, 3);
 		EngineHost.Frame();
-		Near(new Vector3(-6, 2, 0), cam.transform.position);
+		Near(new Vector3(-8, 3, 0), cam.transform.position);
 		Assert.Equal(80, Camera.main.layerCullDistances[17]);
 		cam.yawAngle = 180;
 		EngineHost.Frame();
-		Near(new Vector3(6, 2, 0), cam.transform.position);
-		new GameObject("wall", typeof(BoxCollider)).transform.position = new Vector3(3, 2, 0);
+		Near(new Vector3(8, 3, 0), cam.transform.position);
+		new GameObject("wall", typeof(BoxCollider)).transform.position = new Vector3(3, 3, 0);
 		EngineHost.Frame();
-		Near(new Vector3(2, 2, 0), cam.transform.position);
+		Near(new Vector3(2, 3, 0), cam.transform.position);
 
+		CameraEffect.Shake(Vector3.up);
+		EngineHost.Frame();
+		Assert.Equal(1, (cam.transform.position - new Vector3(2, 3, 0)).magnitude, 3);
+		EngineHost.Play(1);
 		CameraEffect.CameraFX = null;
 		CameraEffect.Shake(Vector3.up);
 		EngineHost.Frame();
-		Near(new Vector3(2, 2, 0), cam.transform.position);
-		CameraEffect.CameraFX = cam;
-		CameraEffect.Shake(Vector3.up);
-		EngineHost.Frame();
-		Assert.Equal(1, (cam.transform.position - new Vector3(2, 2, 0)).magnitude, 3);
+		Near(new Vector3(2, 3, 0), cam.transform.position);
 	}
 
 	[Fact]
