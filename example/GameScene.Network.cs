@@ -12,7 +12,7 @@ public partial class GameScene
 		var car = (GameObject)Resources.Load(CarPrefab);
 		using (EngineHost.Assets())
 		{
-			car.transform.Find("carBody").localPosition = new Vector3(0, 0.5f, 0);
+			car.transform.Find("carBody").localPosition = new Vector3(0, 0.8f, 0);
 			var carSkin = car.GetComponent<CarSkin>();
 			var skin = new CarSkin.Skin { objectsToEnable = new GameObject[2], objectSpawnName = new string[0], objectMaterialName = new string[0], minClearance = 0.1f, maxClearance = 0.5f, clearance = 0.3f };
 			for (int i = 0; i < 2; i++)

@@ -232,12 +232,13 @@ public partial class GameScene
 		var points = Child(null, "Spawns");
 		s.spawner.respawnPosition = new GameObject[6];
 		s.spawner.respawnPositionArena = new GameObject[6];
+		// At 0.04 the car stands on its wheels (0.3 up, radius 0.34) on the ground's top at 0.
 		for (int i = 0; i < 6; i++)
 		{
 			s.spawner.respawnPosition[i] = Child(points, "spawn" + i);
-			s.spawner.respawnPosition[i].transform.position = new Vector3(10 * i, 0.5f, 0);
+			s.spawner.respawnPosition[i].transform.position = new Vector3(10 * i, 0.04f, 0);
 			s.spawner.respawnPositionArena[i] = Child(points, "arena" + i);
-			s.spawner.respawnPositionArena[i].transform.position = new Vector3(10 * i, 0.5f, 100);
+			s.spawner.respawnPositionArena[i].transform.position = new Vector3(10 * i, 0.04f, 100);
 		}
 		var chat = s.carManager.GetComponent<PhotonChat>();
 		chat.ChatAppId = "local";
@@ -305,6 +306,7 @@ public partial class GameScene
 			var ball = new GameObject("Ball", typeof(PhotonView), typeof(ChangeOwner));
 			ball.transform.position = new Vector3(0, 0.5f, 120);
 			ball.GetComponent<ChangeOwner>().delay = 2;
+			ball.GetComponent<ChangeOwner>().enabled = false;
 			view.AddComponent<BallView>().ball = ball.GetComponent<ChangeOwner>();
 		}
 		else if (mode == 7)

@@ -11,10 +11,6 @@ public static class Program
 		var scene = GameScene.Build(mode);
 		scene.Join();
 		EngineHost.Frame();
-		// Mode 6: the ball throws on its empty list of cars until the car's Start (the frame after
-		// the spawn) hands the car on, as in the game; that first error is not shown.
-		if (mode == 6)
-			EngineHost.Errors.Clear();
 		EngineHost.Play(1);
 		if (scene.Car == null)
 		{

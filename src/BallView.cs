@@ -27,11 +27,12 @@ public class BallView : Photon.MonoBehaviour
 
 	public void AddToListCars(LerpCar lerp)
 	{
-		// The ball goes to whichever registered car is nearest.
+		// The ball goes to whichever registered car is nearest; it waits, disabled, for the first car.
 		if (!listCars.Contains(lerp))
 		{
 			listCars.Add(lerp);
 			ball.AddToListCars(lerp);
+			ball.enabled = true;
 		}
 	}
 

@@ -304,6 +304,7 @@ public class ArenaTests : GameTest
 		Assert.True(bomb.ended);
 		Assert.True(UIObject.instance.finishMenu.activeSelf);
 		Deliver(rival, bomb, "KickBan");
+		EngineHost.Frame();
 		Assert.False(PhotonNetwork.connected);
 	}
 
@@ -353,8 +354,6 @@ public class ArenaTests : GameTest
 		var ball = BallView.instance.ball;
 		var rival = Rival("rival", new Vector3(0, 0.5f, 125));
 		EngineHost.Frame();
-		// Until BallView hands on the first car, the ball's Update throws on its empty list.
-		EngineHost.Errors.RemoveAll(e => e.StackTrace.Contains("ChangeOwner.Update"));
 		Deliver(rival, BallView.instance, "PlayerReady");
 		Assert.True(Started(Me(s)) && Started(rival));
 		Assert.Equal(2, ball.listCars.Count);

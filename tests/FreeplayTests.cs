@@ -253,8 +253,6 @@ public class FreeplayTests : GameTest
 		EngineHost.Frame(1);
 		Assert.False(PhotonNetwork.connected);
 		Assert.True(UIObject.instance.disconnected.activeSelf);
-		// Out of the room the car's line and Update read the room and throw, as they do in the game.
-		EngineHost.Errors.Clear();
 	}
 
 	[Fact]

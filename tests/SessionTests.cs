@@ -22,8 +22,6 @@ public class SessionTests : GameTest
 		s.Join(map);
 		PhotonNetwork.player.SetCustomProperties(new Hashtable { { "handle", handle } });
 		Frame();
-		// Mode 6: the ball's ChangeOwner throws until the car's Start (next frame) hands it the car.
-		Errors.RemoveAll(e => e.StackTrace.Contains("ChangeOwner.Update"));
 		return s.spawner;
 	}
 
@@ -52,6 +50,9 @@ public class SessionTests : GameTest
 		Assert.Same(UI.setWheelWheel, car.GetComponent<WheelCarController>().wheelButton);
 		Assert.Equal(93, UI.playerSpikesBlock.spikesCooldown);
 		Assert.Equal(144, UI.playerSpikesBlock.blockCooldown);
+		// Left idle on its wheels, the car is not taken for stuck.
+		Play(7);
+		Assert.Equal(scene.spawner.respawnPosition[1].transform.position, car.transform.position);
 	}
 
 	[Theory]
@@ -103,7 +104,7 @@ public class SessionTests : GameTest
 		Steps(1);
 		Assert.Equal(spawn, car.transform.position);
 		car.GetComponent<CarDynamics>().centerOfMass = new Vector3(0, -0.3f, 0.2f);
-		car.transform.position = new Vector3(float.NaN, 0, 0);
+		car.transform.rotation = new Quaternion(float.NaN, 0, 0, 1);
 		Steps(1);
 		Assert.Null(car.GetComponent<Rigidbody>());
 		Assert.Equal(spawn, car.transform.position);
@@ -435,6 +436,7 @@ public class SessionTests : GameTest
 		ClickRow("bob");
 		FailNext(code);
 		Click(UI.friendAddButton);
+		Frame();
 		Assert.Equal((stays, stays), (PhotonNetwork.connected, PhotonChat.Instance.chatClient.CanChat));
 	}
 }

@@ -300,8 +300,6 @@ public class UiTests : GameTest
 		Assert.True(PhotonNetwork.connected);
 		EngineHost.Play(1);
 		Assert.False(PhotonNetwork.connected);
-		// Out of the room the car's Update reads the room and throws, as it does in the game.
-		EngineHost.Errors.Clear();
 	}
 
 	[Fact]

@@ -226,8 +226,10 @@ public class VisualsTests : GameTest
 		var cam = Prop<CarCameras>("Main Camera", typeof(Camera), typeof(LODcam));
 		cam.tag = "MainCamera";
 		cam.GetComponent<LODcam>().lodDistances[17] = 80;
-		cam.target = GameScene.Child(null, "car").transform;
+		cam.target = GameScene.Child(null, "car", typeof(BoxCollider)).transform;
 		cam.target.rotation = Quaternion.Euler(0, 90, 0);
+		// The focus point lies inside the car's own collider, which the wall check must not hit.
+		cam.target.GetComponent<BoxCollider>().size = new Vector3(2, 8, 4);
 		(cam.distance, cam.height) = (8, 3);
 		EngineHost.Frame();
 		Near(new Vector3(-8, 3, 0), cam.transform.position);

@@ -33,9 +33,7 @@ namespace CodeStage.AntiCheat.Detectors
         public static bool IsRunning { get { return detection.IsRunning; } }
 
         public static void StartDetection(Action onDetected) { detection.Start(onDetected); }
-        public static void StopDetection() { detection.Stop(); }
         public void OnCheatDetection() { detection.Raise(); }
-        public static void RaiseDetection() { detection.Raise(); }
     }
 
     public static class WallHackDetector
@@ -44,7 +42,6 @@ namespace CodeStage.AntiCheat.Detectors
         public static bool IsRunning { get { return detection.IsRunning; } }
 
         public static void StartDetection(Action onDetected) { detection.Start(onDetected); }
-        public static void StopDetection() { detection.Stop(); }
         public static void RaiseDetection() { detection.Raise(); }
     }
 }

@@ -6,6 +6,7 @@ public static class PhotonNetwork
     static bool online;
     static bool offline;
     static bool queueRunning = true;
+    static bool disconnecting;
 
     public static Room room { get; private set; }
     public static PhotonPlayer player { get; private set; } = new PhotonPlayer(-1, true, "");
@@ -93,10 +94,17 @@ public static class PhotonNetwork
         return true;
     }
 
+    // As in PUN, the disconnect completes in the next service call: the next frame, before any Update.
     public static void Disconnect()
     {
-        if (!connected)
+        disconnecting = connected;
+    }
+
+    internal static void Service()
+    {
+        if (!disconnecting)
             return;
+        disconnecting = false;
         LeaveRoom();
         online = false;
         offline = false;
@@ -182,6 +190,7 @@ public static class PhotonNetwork
         online = false;
         offline = false;
         queueRunning = true;
+        disconnecting = false;
         room = null;
         player = new PhotonPlayer(-1, true, "");
         connectionStateDetailed = ClientState.PeerCreated;

@@ -28,6 +28,7 @@ public static class PhotonServer
     internal static void HookClear()
     {
         EngineHost.Cleared += Reset;
+        EngineHost.FrameStarting += PhotonNetwork.Service;
     }
 #pragma warning restore CA2255
 

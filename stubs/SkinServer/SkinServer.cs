@@ -74,13 +74,7 @@ public class SkinServer
             }
             string name = player + "-" + car;
             byte[] tex;
-            if (Text(form, "delete") == "true")
-            {
-                byte[] old;
-                cache.TryRemove(name, out old);
-                Reply(ctx, 200, "text/plain", Encoding.UTF8.GetBytes("deleted " + name));
-            }
-            else if (form.TryGetValue("tex", out tex) && tex.Length > 0)
+            if (form.TryGetValue("tex", out tex) && tex.Length > 0)
             {
                 cache[name] = tex;
                 Reply(ctx, 200, "text/plain", Encoding.UTF8.GetBytes("cache/" + name + ".jpg"));

@@ -21,6 +21,7 @@ namespace UnityEngine
         // Exceptions thrown by scripts' messages, invokes and coroutines (logged and collected, as Unity goes on after them).
         public static readonly List<Exception> Errors = new List<Exception>();
         public static event Action Cleared;
+        internal static event Action FrameStarting;
 
         // GameObjects created inside this scope are assets (prefabs): outside the scene, never active, no messages.
         public static IDisposable Assets() { assetScope++; return new Scope(); }
@@ -31,6 +32,7 @@ namespace UnityEngine
             inLoop = true;
             try
             {
+                try { FrameStarting?.Invoke(); } catch (Exception e) { Report(e); }
                 foreach (var d in delayed.Where(d => d.time <= Time.timeExact + 1e-6).ToList()) { delayed.Remove(d); pendingDestroy.Add(d.obj); }
                 Flush();
                 var live = LiveBehaviours();

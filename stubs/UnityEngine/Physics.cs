@@ -161,6 +161,8 @@ namespace UnityEngine
             foreach (Collider c in Candidates(layerMask, queryTriggerInteraction))
             {
                 Bounds b = c.bounds;
+                // As in Unity, a collider that the ray starts inside is not hit.
+                if (b.Contains(origin)) continue;
                 float tmin = 0f, tmax = maxDistance;
                 int axis = -1;
                 bool miss = false;
