@@ -10,7 +10,6 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		EngineHost.Clear();
-		EngineHost.Errors.Clear();
 		UnityEngine.Random.InitState(1);
 	}
 
