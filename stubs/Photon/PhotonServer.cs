@@ -25,7 +25,7 @@ public static class PhotonServer
 
 #pragma warning disable CA2255
     [ModuleInitializer]
-    internal static void HookClear()
+    internal static void HookEngine()
     {
         EngineHost.Cleared += Reset;
         EngineHost.FrameStarting += PhotonNetwork.Service;
