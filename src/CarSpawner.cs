@@ -474,13 +474,14 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
             // after 4 seconds.
             if (time > respTime)
             {
+                bool respawn = true;
                 if ((int)PhotonNetwork.room.customProperties["mode"] == 2 || (int)PhotonNetwork.room.customProperties["mode"] == 8)
                 {
                     // In modes 2 and 8 a car wearing the crown is never respawned for being stuck;
                     // the timer keeps growing while it holds the crown.
                     if (_cloneLerp.myCrown.activeSelf)
                     {
-                        return;
+                        respawn = false;
                     }
                 }
                 if ((int)PhotonNetwork.room.customProperties["mode"] == 3 || (int)PhotonNetwork.room.customProperties["mode"] == 9)
@@ -491,11 +492,14 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
                     {
                         if ((BombView.instance.ownerCar.transform.position - _cloneTransform.position).magnitude < 50f && (time < respTime * 2))
                         {
-                            return;
+                            respawn = false;
                         }
                     }
                 }
-                Respawn();
+                if (respawn)
+                {
+                    Respawn();
+                }
             }
             // Falling below fallBelow respawns at once, regardless of the timer.
             if (_cloneRigidbody.position.y < fallBelow)

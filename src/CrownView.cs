@@ -174,6 +174,7 @@ public class CrownView : Photon.MonoBehaviour
 				float redTime = 0f;
 				if (crownOwner != null)
 				{
+					listCars.RemoveAll((LerpCar x) => x == null);
 					ownerCar.timeWithCrown += Time.deltaTime;
 					if ((int)PhotonNetwork.room.customProperties["mode"] == 2)
 					{
@@ -425,7 +426,7 @@ public class CrownView : Photon.MonoBehaviour
 		ownerCar = null;
 		if (PhotonNetwork.isMasterClient)
 		{
-			int spawn = UnityEngine.Random.Range(0, spawns.Length - 1);
+			int spawn = UnityEngine.Random.Range(0, spawns.Length);
 			photonView.RPC("SetStartPosition", PhotonTargets.AllBuffered, spawn);
 		}
 	}
@@ -478,7 +479,7 @@ public class CrownView : Photon.MonoBehaviour
 					}
 					for (int i = 0; i < listCars.Count; i++)
 					{
-						if (listCars[i].photonView.owner == PhotonNetwork.player)
+						if (listCars[i] != null && listCars[i].photonView.owner == PhotonNetwork.player)
 						{
 							if ((int)PhotonNetwork.room.customProperties["mode"] == 2)
 							{
@@ -658,6 +659,10 @@ public class CrownView : Photon.MonoBehaviour
 						body["map"] = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 						for (int i = 0; i < listCars.Count; i++)
 						{
+							if (listCars[i] == null)
+							{
+								continue;
+							}
 							body.Add("player" + i, listCars[i].GetComponent<PhotonView>().owner.name + NiceTime(Mathf.Round(listCars[i].timeWithCrown)));
 						}
 						var request = new PlayFab.ClientModels.WriteClientPlayerEventRequest
@@ -683,7 +688,10 @@ public class CrownView : Photon.MonoBehaviour
 
 	private void OnApplicationPause(bool pauseStatus)
 	{
-		PhotonNetwork.Disconnect();
+		if (pauseStatus)
+		{
+			PhotonNetwork.Disconnect();
+		}
 	}
 
 	private string NiceTime(float t)

@@ -806,7 +806,7 @@ public class FreeplayView : Photon.MonoBehaviour {
 
 	void OnApplicationPause(bool pauseStatus)
 	{
-		if ((int)PhotonNetwork.room.customProperties["mode"] == 5)
+		if (pauseStatus && (int)PhotonNetwork.room.customProperties["mode"] == 5)
 		{
 			PhotonNetwork.Disconnect();
 		}

@@ -173,8 +173,8 @@ public class GameArcadeManager : Photon.MonoBehaviour
                     {
                         listCars.Sort(delegate (LerpCar x, LerpCar y)
                         {
-                            return (y.photonView.owner.GetScore().CompareTo(x.photonView.owner.GetScore()) == 0) ? ((y.photonView.owner == null || x.photonView.owner == null) ?
-                                y.photonView.owner.GetScore().CompareTo(x.photonView.owner.GetScore()) : x.photonView.owner.ID.CompareTo(y.photonView.owner.ID)) : y.photonView.owner.GetScore().CompareTo(x.photonView.owner.GetScore());
+                            return (y.photonView.owner == null || x.photonView.owner == null) ? 0 : (y.photonView.owner.GetScore().CompareTo(x.photonView.owner.GetScore()) == 0) ?
+                                x.photonView.owner.ID.CompareTo(y.photonView.owner.ID) : y.photonView.owner.GetScore().CompareTo(x.photonView.owner.GetScore());
                         });
                     }
                 }
@@ -805,7 +805,10 @@ public class GameArcadeManager : Photon.MonoBehaviour
 
     private void OnApplicationPause(bool pauseStatus)
     {
-        PhotonNetwork.Disconnect();
+        if (pauseStatus)
+        {
+            PhotonNetwork.Disconnect();
+        }
     }
 
     [PunRPC]

@@ -107,7 +107,7 @@ public class KingView : Photon.MonoBehaviour{
 			if(crownOwner == player){
 				crownOwner = null;
 			}
-			listCars.RemoveAll(lc => lc.photonView.owner == player);
+			listCars.RemoveAll(lc => lc == null || lc.photonView.owner == player);
 			if(PhotonNetwork.isMasterClient){
 				Debug.Log("Clean up after player "+player.name + " mode: "+ PhotonNetwork.room.customProperties["mode"]);
 				
@@ -153,7 +153,8 @@ public class KingView : Photon.MonoBehaviour{
 			if(Time.frameCount % 2 ==0){
 				for(int i = 0; i < listCars.Count; i++){
 					if(listCars[i] != null && listCars[i].GetComponent<PhotonView>() != null && listCars[i].GetComponent<PhotonView>().owner != null){
-						playerLabels[i].text = listCars[i].GetComponent<PhotonView>().owner.name +" - "+NiceTime(Mathf.Round((float)listCars[i].timeWithCrown));
+						if(i < playerLabels.Length)
+							playerLabels[i].text = listCars[i].GetComponent<PhotonView>().owner.name +" - "+NiceTime(Mathf.Round((float)listCars[i].timeWithCrown));
 						if(listCars[i].GetComponent<PhotonView>().isMine){
 							myLabels[0].text = Localization.Get("GamePlace") + " "+ (i+1) + "/"+listCars.Count;
 							myLabels[1].text = Localization.Get("GameTime") + " "+ NiceTime(Mathf.Round((float)listCars[i].timeWithCrown));
@@ -180,6 +181,10 @@ public class KingView : Photon.MonoBehaviour{
 			ownerCar = null;	
 		}else{
 			LerpCar newOwnerCar = listCars.Find(x => x.photonView.owner == newOwner);
+			if(newOwnerCar == null){
+				UpdateListCars();
+				newOwnerCar = listCars.Find(x => x.photonView.owner == newOwner);
+			}
 			crownOwner = newOwner;
 			ownerCar = newOwnerCar;
 			ownerCar.myCrown.SetActive(true);
@@ -219,7 +224,7 @@ public class KingView : Photon.MonoBehaviour{
 		menu.SetActive(true);
 		try{
 			for(int i = 0; i < listCars.Count; i++){
-				if(listCars[i].photonView.owner == PhotonNetwork.player && !ended){
+				if(listCars[i] != null && listCars[i].photonView.owner == PhotonNetwork.player && !ended){
 					
 					uiComp[0].GetComponent<UILabel>().text = (i+1).ToString();
 					uiComp[1].GetComponent<UILabel>().text = NiceTime((float)listCars[i].timeWithCrown);
@@ -295,7 +300,8 @@ public class KingView : Photon.MonoBehaviour{
 	}
 	
 	void OnApplicationPause(bool pauseStatus){
-		PhotonNetwork.Disconnect();
+		if(pauseStatus)
+			PhotonNetwork.Disconnect();
 	}
 	
 	#region Format

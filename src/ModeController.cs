@@ -74,7 +74,7 @@ public class ModeController : MonoBehaviour, IRewardedVideoAdListener {
 
     this.timeSinceLastData += Time.deltaTime;
 
-    if(this.timeSinceLastData > 15 && PhotonNetwork.connected){
+    if(this.timeSinceLastData > 15 && PhotonNetwork.connected && !PhotonNetwork.offlineMode){
       PhotonNetwork.Disconnect();
     }
 

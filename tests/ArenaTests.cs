@@ -199,6 +199,7 @@ public class ArenaTests : GameTest
 		Assert.Equal("5000", Result(3));
 		Assert.Equal(1, ObscuredPrefs.GetInt("totalwins"));
 		Assert.Equal(5000, ObscuredPrefs.GetInt("rcount"));
+		OnlyPauseLeavesRoom(s.view);
 	}
 
 	[Fact]

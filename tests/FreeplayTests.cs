@@ -150,6 +150,7 @@ public class FreeplayTests : GameTest
 		Assert.Empty(FreeplayView.instance.collidedCars);
 		EngineHost.Play(10.1f);
 		Assert.False(bandit.isGhost);
+		OnlyPauseLeavesRoom(s.view);
 	}
 
 	[Fact]

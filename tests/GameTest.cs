@@ -26,4 +26,15 @@ public abstract class GameTest : IDisposable
 		EngineHost.Frame();
 		return scene;
 	}
+
+	// Unity's resume call (pause false) keeps the room; only a pause leaves it.
+	protected static void OnlyPauseLeavesRoom(GameObject view)
+	{
+		view.SendMessage("OnApplicationPause", false);
+		EngineHost.Frame();
+		Assert.True(PhotonNetwork.inRoom);
+		view.SendMessage("OnApplicationPause", true);
+		EngineHost.Frame();
+		Assert.False(PhotonNetwork.connected);
+	}
 }

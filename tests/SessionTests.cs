@@ -117,11 +117,16 @@ public class SessionTests : GameTest
 	[Fact]
 	public void J02_CrownHolderIsNeverRespawned()
 	{
-		var car = Session(2).clone;
+		var sp = Session(2);
+		var car = sp.clone;
 		car.GetComponent<LerpCar>().myCrown.SetActive(true);
 		car.transform.rotation = Quaternion.Euler(0, 0, 90);
 		Play(10);
 		Assert.Equal(90, car.transform.rotation.eulerAngles.z, 3);
+		// Held past the stuck time, the crown still lets a fall respawn the car.
+		car.transform.position = new Vector3(0, -51, 0);
+		Steps(1);
+		Assert.Equal(sp.resetPosition + Lift, car.transform.position);
 	}
 
 	[Theory]

@@ -313,6 +313,9 @@ public class UiTests : GameTest
 		EngineHost.Frame();
 		Assert.True(PhotonNetwork.inRoom);
 		Assert.False(mine.activeSelf);
+		// No server talks to an offline room, and its silence doesn't end it.
+		EngineHost.Play(16);
+		Assert.True(PhotonNetwork.inRoom);
 	}
 
 	[Fact]

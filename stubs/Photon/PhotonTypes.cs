@@ -53,12 +53,12 @@ public class NetworkingPeer
 {
     internal int lastReceive;
 
-    // The in-process server keeps talking while connected, unless the host made it silent.
+    // The in-process server keeps talking while connected online, unless the host made it silent.
     public int TimestampOfLastSocketReceive
     {
         get
         {
-            if (PhotonNetwork.connected && !PhotonServer.Silent)
+            if (PhotonNetwork.connected && !PhotonNetwork.offlineMode && !PhotonServer.Silent)
                 lastReceive = (int)(Time.time * 1000f);
             return lastReceive;
         }
