@@ -41,7 +41,7 @@ public class CameraLookAt : MonoBehaviour
 		if (target != null)
 		{
 			
-			Quaternion	rot = Quaternion.LookRotation(target.position);
+			Quaternion	rot = Quaternion.LookRotation(target.position - transform.position);
 			
 			float targetAngle = rot.eulerAngles.y;
 			float currentAngle = transform.rotation.eulerAngles.y;

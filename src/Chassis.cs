@@ -30,6 +30,11 @@ public class Chassis : MonoBehaviour
 
     void LegacyChassis()
     {
+        // A frame in which no time passes (time scale 0) gives no acceleration to lean by.
+        if (Time.deltaTime == 0f)
+        {
+            return;
+        }
         var localVelocity = rigid.transform.InverseTransformDirection(rigid.angularVelocity);
         var localVelocity2 = rigid.transform.InverseTransformDirection(rigid.velocity).z;
 
@@ -37,14 +42,14 @@ public class Chassis : MonoBehaviour
         // applied frame, then eased and clamped.
         verticalLean = Mathf.Clamp(Mathf.Lerp(verticalLean, ((localVelocity2 - vel) / Time.deltaTime) * chassisVerticalLean, Time.deltaTime * 3f), -verticalLimit, verticalLimit);
         horizontalLean = Mathf.Clamp(Mathf.Lerp(horizontalLean, localVelocity.y * chassisHorizontalLean, Time.deltaTime * 5f), -horizontalLimit, horizontalLimit);
-        // On a NaN, infinite or near-zero lean the rotation is left as it is and vel is not
-        // updated, so the next frame's acceleration spans several frames.
+        // On a NaN, infinite or near-zero lean the rotation is left as it is; vel is still
+        // updated, so the next frame's acceleration spans one frame.
         if (float.IsNaN(verticalLean) || float.IsNaN(horizontalLean) || float.IsInfinity(verticalLean) || float.IsInfinity(horizontalLean) || Mathf.Approximately(verticalLean, 0f) || Mathf.Approximately(horizontalLean, 0f))
         {
+            vel = localVelocity2;
             return;
         }
-        // localRotation.y is a quaternion component, not an angle in degrees.
-        Quaternion newRotation = Quaternion.Euler(verticalLean, this.transform.localRotation.y, horizontalLean);
+        Quaternion newRotation = Quaternion.Euler(verticalLean, this.transform.localRotation.eulerAngles.y, horizontalLean);
         transform.localRotation = newRotation;
         vel = localVelocity2;
     }

@@ -129,6 +129,7 @@ public class CustomSkin : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.Log("Download failed: " + www.error);
+            Destroy(tex);
         }
         else
         {
@@ -148,13 +149,18 @@ public class CustomSkin : MonoBehaviour
                         rimRenderer[i].material.mainTexture = tex;
                     }
                 }
+                else
+                {
+                    Destroy(tex);
+                }
             }
             else
             {
                 Debug.Log("Server response code: " + getResponseCode(www));
+                Destroy(tex);
             }
-            www.Dispose();
         }
+        www.Dispose();
     }
 
     public void PreviewColor(Color col)
@@ -298,6 +304,7 @@ public class CustomSkin : MonoBehaviour
         Texture tex = bodyRenderer.material.mainTexture;
         Texture2D tempTex = TextureToTexture2D(tex);
         byte[] bytes = tempTex.EncodeToPNG();
+        Destroy(tempTex);
         NativeGallery.SaveImageToGallery(bytes, "Pictures/RRO skins", "My skin " + carSkin.obscuredSelectedSkin + "-{0}.png", null);
     }
 
@@ -353,6 +360,7 @@ public class CustomSkin : MonoBehaviour
         var texture = chosenPart == 0 ? bodyRenderer.material.mainTexture : windowRenderer.material.mainTexture;
         Texture2D tempTex = TextureToTexture2D(texture);
         byte[] bytes = tempTex.EncodeToPNG();
+        Destroy(tempTex);
         File.WriteAllBytes(Application.persistentDataPath + "/" + ObscuredPrefs.GetString("PlayFabId") + "-" + carSkin.obscuredSelectedSkin + ".png", bytes);
     }
     public void Upload()
@@ -360,6 +368,7 @@ public class CustomSkin : MonoBehaviour
         Texture tex = bodyRenderer.material.mainTexture;
         Texture2D tempTex = TextureToTexture2D(tex);
         StartCoroutine(Upload(tempTex.EncodeToJPG()));
+        Destroy(tempTex);
     }
     IEnumerator Upload(byte[] bytes)
     {

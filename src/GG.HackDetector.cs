@@ -33,8 +33,9 @@ public class GGDetector : MonoBehaviour
             return;
         }
 
-        // Also catches vars already changed before Start ran.
-        if (Mathf.Abs((float) total - fixSum) > 0.000002f)
+        // Also catches vars already changed before Start ran. The tolerance grows with the sum, as
+        // float rounding does.
+        if (Mathf.Abs((float) total - fixSum) > 0.000002f * Mathf.Max(1f, Mathf.Abs(fixSum)))
         {
             SpeedHackDetector.instance.OnCheatDetection();
             return;

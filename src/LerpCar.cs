@@ -743,7 +743,7 @@ public class LerpCar : Photon.MonoBehaviour
     public bool PoliceSiren()
     {
     	photonView.RPC("PoliceSiren", PhotonTargets.AllBuffered, !policeSirenOn);
-    	return !policeSirenOn;
+    	return policeSirenOn;
     }
 
     public void SetGhost(bool ig)

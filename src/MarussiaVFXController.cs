@@ -65,4 +65,9 @@ public class MarussiaVFXController : MonoBehaviour
         
         material.shader = StandardShader;
     }
+
+    private void OnDestroy()
+    {
+        Destroy(material);
+    }
 }

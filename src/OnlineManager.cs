@@ -61,5 +61,6 @@ public class OnlineManager : MonoBehaviour {
         }
       }
     }
+    www.Dispose();
   }
 }

@@ -75,8 +75,9 @@ public class PaintCanvas : MonoBehaviour {
             } else {
                 Debug.Log("Server response code: " + CustomSkin.getResponseCode(www));
             }
-            www.Dispose();
         }
+        www.Dispose();
+        Destroy(tex);
     }
 
     /// <summary>
@@ -93,6 +94,7 @@ public class PaintCanvas : MonoBehaviour {
                 if ((int)boughtSkin.carId == (int)bs.carId) {
                     count++;
                     if ((int)bs.tradeId == (int)boughtSkin.tradeId) {
+                        CarSelect.instance.selectedSkin = -count;
                         ObscuredPrefs.SetInt("selectedSkin" + bs.carId, -count);
                         CarSelect.instance.carSkin.RemoveSkin();
                         CarSelect.instance.carSkin.selectedSkin = -count;

@@ -15,7 +15,7 @@ public class SplinePath : MonoBehaviour
 
     public Vector3 EvaluateByTime(float time){
       time = Mathf.Clamp01(time) * (isClosed ? anchorPoints.Count : anchorPoints.Count - 1);
-      int segment = (int)time;
+      int segment = Mathf.Min((int)time, (anchorPointsWithTangents.Count - 4) / 3);
       time -= segment;
       segment *= 3;
       segment = Mathf.Clamp(segment, 0, anchorPointsWithTangents.Count - 4);
@@ -25,7 +25,7 @@ public class SplinePath : MonoBehaviour
 
       public Vector3 EvaluateDirectionByTime(float time){
       time = Mathf.Clamp01(time) * (isClosed ? anchorPoints.Count : anchorPoints.Count - 1);
-      int segment = (int)time;
+      int segment = Mathf.Min((int)time, (anchorPointsWithTangents.Count - 4) / 3);
       time -= segment;
       segment *= 3;
       segment = Mathf.Clamp(segment, 0, anchorPointsWithTangents.Count - 4);

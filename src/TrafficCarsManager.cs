@@ -44,7 +44,7 @@ public class TrafficCarsManager : Photon.MonoBehaviour {
 	{
 		if(PhotonNetwork.isMasterClient)
 		{
-			this.currTime = Time.fixedTime;
+			this.currTime += Time.fixedDeltaTime;
 		}
         else
         {

@@ -255,6 +255,16 @@ public class NetworkTests : GameTest
 		Assert.True(cars[0].GetComponent<Rigidbody>().isKinematic);
 		Assert.All(cars, c => Assert.Equal(3 * Time.fixedTime, c.transform.position.z, 3));
 		Assert.Equal(PhotonTargets.Others, Sent("SynqTimeWithMaster").Target);
+		Assert.Equal(new Vector3(0, 0, 30), cars[0].GetComponent<SplinePath>().EvaluateByTime(1));
+
+		// Master again after a master that set 5 s left, it runs on from the synced time.
+		var master = PhotonServer.AddPlayer("Master");
+		PhotonNetwork.SetMasterClient(master);
+		PhotonServer.DeliverRpc(master, traffic.photonView, "SetClientTime", 5f);
+		PhotonServer.RemovePlayer(master);
+		EngineHost.FixedStep();
+		EngineHost.Frame();
+		Assert.All(cars, c => Assert.Equal(3 * 5.02f, c.transform.position.z, 3));
 	}
 
 	[Fact]

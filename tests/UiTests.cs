@@ -379,6 +379,12 @@ public class UiTests : GameTest
 			Detectors(7);
 			EngineHost.Frame();
 			Assert.Equal(1, Application.QuitCalled);
+
+			// Honest values whose float sum is off by more than the small sums' tolerance.
+			EngineHost.Clear();
+			Detectors(37.1f).vars = new[] { 30.1f, 6.3f, 0.7f };
+			EngineHost.Frame();
+			Assert.Equal(0, Application.QuitCalled);
 		}
 		finally
 		{

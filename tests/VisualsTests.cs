@@ -169,6 +169,13 @@ public class VisualsTests : GameTest
 		body.angularVelocity = new Vector3(0, 100, 0);
 		EngineHost.Frame();
 		Near(Quaternion.Euler(-1.88f, 0, 5), chassis.localRotation);
+		// A paused frame (time scale 0) leaves the lean as it is; the next one leans on.
+		Time.timeScale = 0;
+		EngineHost.Frame();
+		Time.timeScale = 1;
+		body.velocity = Vector3.zero;
+		EngineHost.Frame();
+		Near(Quaternion.Euler(2, 0, 5), chassis.localRotation);
 		var leaned = chassis.localRotation;
 		body.velocity = new Vector3(0, 0, float.NaN);
 		EngineHost.Frame();
@@ -201,7 +208,8 @@ public class VisualsTests : GameTest
 		Input.SetKey(KeyCode.KeypadMultiply, false);
 		Input.SetKey(KeyCode.KeypadDivide, true);
 		EngineHost.Frame(0.5f);
-		Near(Quaternion.Euler(10, 10, 0), cam.rotation);
+		// From where it moved to, (0, 0, 1), the camera looks at the target along 11.1°.
+		Near(Quaternion.Euler(10, 11.1f, 0), cam.rotation);
 	}
 
 	[Fact]
