@@ -19,20 +19,20 @@ public class AdTimer : MonoBehaviour
             {
                 TimeSpan span = time.Subtract(DateTime.Now);
                 this.advert.SetActive(false);
-                base.GetComponent<UILabel>().text = Localization.Get("AdTimer") + span.Minutes.ToString() + ":" + span.Seconds.ToString();
+                GetComponent<UILabel>().text = Localization.Get("AdTimer") + span.Minutes.ToString() + ":" + span.Seconds.ToString();
             }
             else
             {
-                base.GetComponent<UILabel>().text = string.Empty;
+                GetComponent<UILabel>().text = string.Empty;
                 // Disabling this object stops Update, so the check resumes only once it is
                 // re-enabled.
-                base.gameObject.SetActive(false);
+                gameObject.SetActive(false);
                 this.advert.SetActive(true);
             }
         }
         else
         {
-            base.GetComponent<UILabel>().text = string.Empty;
+            GetComponent<UILabel>().text = string.Empty;
         }
     }
 }

@@ -18,7 +18,7 @@ public class CarBoxView : Photon.MonoBehaviour
 
 	private void Awake()
 	{
-		carRigidbody = base.GetComponent<Rigidbody>();
+		carRigidbody = GetComponent<Rigidbody>();
 	}
 
 	/// <summary>
@@ -29,8 +29,8 @@ public class CarBoxView : Photon.MonoBehaviour
 	{
 		if (stream.isWriting)
 		{
-			pos = base.transform.localPosition;
-			rot = base.transform.localRotation.eulerAngles;
+			pos = transform.localPosition;
+			rot = transform.localRotation.eulerAngles;
 			vel = carRigidbody.velocity;
 			angVel = carRigidbody.angularVelocity;
 			stream.Serialize(ref pos);
@@ -63,7 +63,7 @@ public class CarBoxView : Photon.MonoBehaviour
 			try
 			{
 				Quaternion quaternion = Quaternion.Euler(rot);
-				base.transform.localRotation = quaternion;
+				transform.localRotation = quaternion;
 			}
 			catch (Exception)
 			{
@@ -71,7 +71,7 @@ public class CarBoxView : Photon.MonoBehaviour
 			// A NaN vector does not equal itself, so this comparison filters out a NaN position.
 			if (pos == pos)
 			{
-				base.transform.localPosition = pos;
+				transform.localPosition = pos;
 			}
 		}
 	}

@@ -65,7 +65,7 @@ public class CarSkin : MonoBehaviour
 	{
 		// Only the owner's or the scene's copy loads saved settings; other players' copies skip
 		// this.
-		if (!base.GetComponent<PhotonView>().isSceneView && !base.GetComponent<PhotonView>().isMine)
+		if (!GetComponent<PhotonView>().isSceneView && !GetComponent<PhotonView>().isMine)
 		{
 			return;
 		}
@@ -127,29 +127,29 @@ public class CarSkin : MonoBehaviour
 		{
 			return;
 		}
-		if (!base.GetComponent<CustomSkin>())
+		if (!GetComponent<CustomSkin>())
 		{
-			base.gameObject.AddComponent<CustomSkin>();
+			gameObject.AddComponent<CustomSkin>();
 			if (spawnObjects)
 			{
 				// Renderer slots are fixed: entry 0 is the body, 1 the windows, 2 to 5 the four
 				// rims, so this skin needs at least six objectsToEnable.
-				base.GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponentInChildren<MeshRenderer>();
-				base.GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponentInChildren<MeshRenderer>();
-				base.GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
+				GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponentInChildren<MeshRenderer>();
+				GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponentInChildren<MeshRenderer>();
+				GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
 				for (int k = 0; k < 4; k++)
 				{
-					base.GetComponent<CustomSkin>().rimRenderer[k] = skins[realSelected].objectsToEnable[k + 2].GetComponentInChildren<MeshRenderer>();
+					GetComponent<CustomSkin>().rimRenderer[k] = skins[realSelected].objectsToEnable[k + 2].GetComponentInChildren<MeshRenderer>();
 				}
 			}
 			else
 			{
-				base.GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponent<MeshRenderer>();
-				base.GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponent<MeshRenderer>();
-				base.GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
+				GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponent<MeshRenderer>();
+				GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponent<MeshRenderer>();
+				GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
 				for (int l = 0; l < 4; l++)
 				{
-					base.GetComponent<CustomSkin>().rimRenderer[l] = skins[realSelected].objectsToEnable[l + 2].GetComponent<MeshRenderer>();
+					GetComponent<CustomSkin>().rimRenderer[l] = skins[realSelected].objectsToEnable[l + 2].GetComponent<MeshRenderer>();
 				}
 			}
 		}
@@ -157,26 +157,26 @@ public class CarSkin : MonoBehaviour
 		{
 			if (spawnObjects)
 			{
-				base.GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponentInChildren<MeshRenderer>();
-				base.GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponentInChildren<MeshRenderer>();
-				base.GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
+				GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponentInChildren<MeshRenderer>();
+				GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponentInChildren<MeshRenderer>();
+				GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
 				for (int m = 0; m < 4; m++)
 				{
-					base.GetComponent<CustomSkin>().rimRenderer[m] = skins[realSelected].objectsToEnable[m + 2].GetComponentInChildren<MeshRenderer>();
+					GetComponent<CustomSkin>().rimRenderer[m] = skins[realSelected].objectsToEnable[m + 2].GetComponentInChildren<MeshRenderer>();
 				}
 			}
 			else
 			{
-				base.GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponent<MeshRenderer>();
-				base.GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponent<MeshRenderer>();
-				base.GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
+				GetComponent<CustomSkin>().bodyRenderer = skins[realSelected].objectsToEnable[0].GetComponent<MeshRenderer>();
+				GetComponent<CustomSkin>().windowRenderer = skins[realSelected].objectsToEnable[1].GetComponent<MeshRenderer>();
+				GetComponent<CustomSkin>().rimRenderer = new MeshRenderer[4];
 				for (int n = 0; n < 4; n++)
 				{
-					base.GetComponent<CustomSkin>().rimRenderer[n] = skins[realSelected].objectsToEnable[n + 2].GetComponent<MeshRenderer>();
+					GetComponent<CustomSkin>().rimRenderer[n] = skins[realSelected].objectsToEnable[n + 2].GetComponent<MeshRenderer>();
 				}
 			}
 			// Init runs only on this branch, where CustomSkin already existed.
-			base.GetComponent<CustomSkin>().Init();
+			GetComponent<CustomSkin>().Init();
 		}
 	}
 
@@ -254,19 +254,19 @@ public class CarSkin : MonoBehaviour
 		// is not clamped.
 		localPosition.y = (skins[realSelected].maxClearance - skins[realSelected].minClearance) * cl + skins[realSelected].minClearance;
 		body.transform.localPosition = localPosition;
-		Vector3 localPosition2 = base.GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition;
+		Vector3 localPosition2 = GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition;
 		// f and r of 1 leave a wheel at its default height; 0 raises it by 0.15. The saved-value
 		// path always passes 1 for both.
-		localPosition2.y = (float)base.GetComponent<Axles>().frontAxle.leftWheel.defaultClearance + (1f - f) * 0.15f;
-		base.GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition = localPosition2;
-		localPosition2 = base.GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition;
-		localPosition2.y = (float)base.GetComponent<Axles>().frontAxle.rightWheel.defaultClearance + (1f - f) * 0.15f;
-		base.GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition = localPosition2;
-		localPosition2 = base.GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition;
-		localPosition2.y = (float)base.GetComponent<Axles>().rearAxle.leftWheel.defaultClearance + (1f - r) * 0.15f;
-		base.GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition = localPosition2;
-		localPosition2 = base.GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition;
-		localPosition2.y = (float)base.GetComponent<Axles>().rearAxle.rightWheel.defaultClearance + (1f - r) * 0.15f;
-		base.GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition = localPosition2;
+		localPosition2.y = (float)GetComponent<Axles>().frontAxle.leftWheel.defaultClearance + (1f - f) * 0.15f;
+		GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition = localPosition2;
+		localPosition2 = GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition;
+		localPosition2.y = (float)GetComponent<Axles>().frontAxle.rightWheel.defaultClearance + (1f - f) * 0.15f;
+		GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition = localPosition2;
+		localPosition2 = GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition;
+		localPosition2.y = (float)GetComponent<Axles>().rearAxle.leftWheel.defaultClearance + (1f - r) * 0.15f;
+		GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition = localPosition2;
+		localPosition2 = GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition;
+		localPosition2.y = (float)GetComponent<Axles>().rearAxle.rightWheel.defaultClearance + (1f - r) * 0.15f;
+		GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition = localPosition2;
 	}
 }

@@ -7,14 +7,14 @@ public class Crane : Photon.MonoBehaviour
 
 	private void Awake()
 	{
-		_animator = base.GetComponent<Animator>();
+		_animator = GetComponent<Animator>();
 	}
 
 	private void Start()
 	{
 		// The first send comes after one second, then every five seconds; only the master client
 		// actually sends.
-		base.InvokeRepeating("SendData", 1f, 5f);
+		InvokeRepeating("SendData", 1f, 5f);
 	}
 
 	private void SendData()

@@ -81,7 +81,7 @@ public class JunkQuest : Photon.MonoBehaviour
 	public void SpawnBB()
 	{
 		GetComponent<AudioSource>().Play();
-		GameObject gameObject = PhotonNetwork.Instantiate("BreakingBadRV", base.transform.position, base.transform.rotation, 0);
+		GameObject gameObject = PhotonNetwork.Instantiate("BreakingBadRV", transform.position, transform.rotation, 0);
 		CarCameras.instance.target = gameObject.transform;
 		CarCameras.instance.distanceMin = 12f;
 		CarCameras.instance.distanceMin = 12f;

@@ -22,12 +22,12 @@ public class Magnet : MonoBehaviour
 		{
 			return;
 		}
-		Collider[] array = Physics.OverlapSphere(base.transform.position, radius, layerMask);
+		Collider[] array = Physics.OverlapSphere(transform.position, radius, layerMask);
 		for (int i = 0; i < array.Length; i++)
 		{
 			if (array[i].gameObject.tag == "carBody")
 			{
-				Vector3 vector = base.transform.position - array[i].transform.position;
+				Vector3 vector = transform.position - array[i].transform.position;
 				// Pull falls off with the square of distance; at 2 m with the default factor it is
 				// 400000 / 4 = 100000 toward the magnet.
 				array[i].GetComponentInParent<Rigidbody>().AddForce(vector.normalized * factor / vector.sqrMagnitude);

@@ -16,7 +16,7 @@ public class NightArenaTrainDisabler : MonoBehaviour
 		// Outside mode 4 the train is turned off, so its sounds never play.
 		if ((int)PhotonNetwork.room.customProperties["mode"] != 4)
 		{
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(value: false);
 		}
 	}
 

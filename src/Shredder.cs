@@ -42,7 +42,7 @@ public class Shredder : MonoBehaviour
 			if (timer > 4.5f)
 			{
 				fatality.SetActive(value: false);
-				base.gameObject.SetActive(value: false);
+				gameObject.SetActive(value: false);
 			}
 		}
 	}
