@@ -97,15 +97,15 @@ public class CarSkin : MonoBehaviour
 				skins[realSelected].objectsToEnable[i].SetActive(true);
 				if (!string.IsNullOrEmpty(skins[realSelected].objectSpawnName[i]))
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(skins[realSelected].objectSpawnName[i]), skins[realSelected].objectsToEnable[i].transform.position, Quaternion.identity, skins[realSelected].objectsToEnable[i].transform);
-					gameObject.transform.localPosition = Vector3.zero;
-					gameObject.transform.localRotation = Quaternion.identity;
-					tempGO.Add(gameObject);
+					GameObject spawned = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(skins[realSelected].objectSpawnName[i]), skins[realSelected].objectsToEnable[i].transform.position, Quaternion.identity, skins[realSelected].objectsToEnable[i].transform);
+					spawned.transform.localPosition = Vector3.zero;
+					spawned.transform.localRotation = Quaternion.identity;
+					tempGO.Add(spawned);
 					// objectMaterialName may be shorter than the slot list; slots past its end, or
 					// with an empty name, keep their current material.
 					if (skins[realSelected].objectMaterialName.Length > i && !string.IsNullOrEmpty(skins[realSelected].objectMaterialName[i]))
 					{
-						gameObject.GetComponent<Renderer>().sharedMaterial = (Resources.Load(skins[realSelected].objectMaterialName[i]) as Material);
+						spawned.GetComponent<Renderer>().sharedMaterial = (Resources.Load(skins[realSelected].objectMaterialName[i]) as Material);
 					}
 				}
 			}
@@ -254,19 +254,19 @@ public class CarSkin : MonoBehaviour
 		// is not clamped.
 		localPosition.y = (skins[realSelected].maxClearance - skins[realSelected].minClearance) * cl + skins[realSelected].minClearance;
 		body.transform.localPosition = localPosition;
-		Vector3 localPosition2 = GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition;
+		Vector3 wheelPosition = GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition;
 		// f and r of 1 leave a wheel at its default height; 0 raises it by 0.15. The saved-value
 		// path always passes 1 for both.
-		localPosition2.y = (float)GetComponent<Axles>().frontAxle.leftWheel.defaultClearance + (1f - f) * 0.15f;
-		GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition = localPosition2;
-		localPosition2 = GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition;
-		localPosition2.y = (float)GetComponent<Axles>().frontAxle.rightWheel.defaultClearance + (1f - f) * 0.15f;
-		GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition = localPosition2;
-		localPosition2 = GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition;
-		localPosition2.y = (float)GetComponent<Axles>().rearAxle.leftWheel.defaultClearance + (1f - r) * 0.15f;
-		GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition = localPosition2;
-		localPosition2 = GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition;
-		localPosition2.y = (float)GetComponent<Axles>().rearAxle.rightWheel.defaultClearance + (1f - r) * 0.15f;
-		GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition = localPosition2;
+		wheelPosition.y = (float)GetComponent<Axles>().frontAxle.leftWheel.defaultClearance + (1f - f) * 0.15f;
+		GetComponent<Axles>().frontAxle.leftWheel.transform.localPosition = wheelPosition;
+		wheelPosition = GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition;
+		wheelPosition.y = (float)GetComponent<Axles>().frontAxle.rightWheel.defaultClearance + (1f - f) * 0.15f;
+		GetComponent<Axles>().frontAxle.rightWheel.transform.localPosition = wheelPosition;
+		wheelPosition = GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition;
+		wheelPosition.y = (float)GetComponent<Axles>().rearAxle.leftWheel.defaultClearance + (1f - r) * 0.15f;
+		GetComponent<Axles>().rearAxle.leftWheel.transform.localPosition = wheelPosition;
+		wheelPosition = GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition;
+		wheelPosition.y = (float)GetComponent<Axles>().rearAxle.rightWheel.defaultClearance + (1f - r) * 0.15f;
+		GetComponent<Axles>().rearAxle.rightWheel.transform.localPosition = wheelPosition;
 	}
 }

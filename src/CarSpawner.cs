@@ -228,23 +228,23 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
         if ((int)PhotonNetwork.room.customProperties["mode"] == 5 && _cloneLerp.isCop)
         {
             // Speed exactly 5 changes neither branch, so the flag keeps its last value there.
-            if ((int)speed > 5 && !UIObject.instance.playerSpikesBlock.speedMore5)
+            if (speed > 5 && !UIObject.instance.playerSpikesBlock.speedMore5)
             {
                 UIObject.instance.playerSpikesBlock.speedMore5 = true;
                 UIObject.instance.playerSpikesBlock.Show();
             }
-            else if ((int)speed < 5 && UIObject.instance.playerSpikesBlock.speedMore5)
+            else if (speed < 5 && UIObject.instance.playerSpikesBlock.speedMore5)
             {
                 UIObject.instance.playerSpikesBlock.speedMore5 = false;
                 UIObject.instance.playerSpikesBlock.Show();
             }
             // Only one spike is held at a time; it is given back once its wait has run out.
-            if ((int)UIObject.instance.playerSpikesBlock.spikesCount == 0 && (float)UIObject.instance.playerSpikesBlock.timeWaitSpikes <= 0)
+            if (UIObject.instance.playerSpikesBlock.spikesCount == 0 && UIObject.instance.playerSpikesBlock.timeWaitSpikes <= 0)
             {
                 UIObject.instance.playerSpikesBlock.spikesCount++;
                 UIObject.instance.playerSpikesBlock.Show();
             }
-            else if ((float)UIObject.instance.playerSpikesBlock.timeWaitSpikes > 0)
+            else if (UIObject.instance.playerSpikesBlock.timeWaitSpikes > 0)
             {
                 UIObject.instance.playerSpikesBlock.timeWaitSpikes -= Time.deltaTime;
                 UIObject.instance.playerSpikesBlock.UpdateFill();
@@ -252,32 +252,32 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
             // Blocks refill one at a time as the wait drops past each cooldown multiple; with the
             // wait at zero all blocks return.
-            if ((int)UIObject.instance.playerSpikesBlock.blocksMax > 0 && (float)UIObject.instance.playerSpikesBlock.timeWaitBlock <= 0)
+            if (UIObject.instance.playerSpikesBlock.blocksMax > 0 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= 0)
             {
                 UIObject.instance.playerSpikesBlock.blocksCount = UIObject.instance.playerSpikesBlock.blocksMax;
                 UIObject.instance.playerSpikesBlock.Show();
             }
-            else if ((int)UIObject.instance.playerSpikesBlock.blocksMax - (int)UIObject.instance.playerSpikesBlock.blocksCount == 2 && (float)UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown)
+            else if (UIObject.instance.playerSpikesBlock.blocksMax - UIObject.instance.playerSpikesBlock.blocksCount == 2 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown)
             {
                 UIObject.instance.playerSpikesBlock.blocksCount++;
                 UIObject.instance.playerSpikesBlock.Show();
             }
-            else if ((int)UIObject.instance.playerSpikesBlock.blocksMax - (int)UIObject.instance.playerSpikesBlock.blocksCount == 3 && (float)UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown * 2)
+            else if (UIObject.instance.playerSpikesBlock.blocksMax - UIObject.instance.playerSpikesBlock.blocksCount == 3 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown * 2)
             {
                 UIObject.instance.playerSpikesBlock.blocksCount++;
                 UIObject.instance.playerSpikesBlock.Show();
             }
-            else if ((int)UIObject.instance.playerSpikesBlock.blocksMax - (int)UIObject.instance.playerSpikesBlock.blocksCount == 4 && (float)UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown * 3)
+            else if (UIObject.instance.playerSpikesBlock.blocksMax - UIObject.instance.playerSpikesBlock.blocksCount == 4 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown * 3)
             {
                 UIObject.instance.playerSpikesBlock.blocksCount++;
                 UIObject.instance.playerSpikesBlock.Show();
             }
-            else if ((int)UIObject.instance.playerSpikesBlock.blocksMax - (int)UIObject.instance.playerSpikesBlock.blocksCount == 5 && (float)UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown * 4)
+            else if (UIObject.instance.playerSpikesBlock.blocksMax - UIObject.instance.playerSpikesBlock.blocksCount == 5 && UIObject.instance.playerSpikesBlock.timeWaitBlock <= UIObject.instance.playerSpikesBlock.blockCooldown * 4)
             {
                 UIObject.instance.playerSpikesBlock.blocksCount++;
                 UIObject.instance.playerSpikesBlock.Show();
             }
-            else if ((float)UIObject.instance.playerSpikesBlock.timeWaitBlock > 0)
+            else if (UIObject.instance.playerSpikesBlock.timeWaitBlock > 0)
             {
                 UIObject.instance.playerSpikesBlock.timeWaitBlock -= Time.deltaTime;
                 UIObject.instance.playerSpikesBlock.UpdateFill();
@@ -420,7 +420,7 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
             {
                 allwheelsdown = true;
             }
-            if (PhotonNetwork.inRoom && (int)PhotonNetwork.room.customProperties["mode"] == 5 && (int)speed >= speedLimit && allwheelsdown)
+            if (PhotonNetwork.inRoom && (int)PhotonNetwork.room.customProperties["mode"] == 5 && speed >= speedLimit && allwheelsdown)
             {
                 speeding = true;
             }
@@ -587,7 +587,7 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
 	public void ChangeCamera2(int cc)
 	{
-		if (!(bool)clone)
+		if (!clone)
 		{
 			return;
 		}
@@ -602,7 +602,7 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
 	public void ChangeCamera()
 	{
-		if (!(bool)clone)
+		if (!clone)
 		{
 			return;
 		}
@@ -699,7 +699,7 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
     public void SwitchPoliceSiren()
 	{
-		if (!(bool)clone)
+		if (!clone)
 		{
 			return;
 		}
@@ -708,7 +708,7 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
     public void SwitchTCS()
 	{
-		if (!(bool)clone)
+		if (!clone)
 		{
 			return;
 		}
@@ -743,25 +743,25 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
     public void ThrowSpikes()
     {
-        if (!(bool)clone)
+        if (!clone)
         {
             return;
         }
         // Above speed 5 the button throws spikes; at or below it places a block behind the car.
-        if ((int)speed > 5)
+        if (speed > 5)
         {
-            if ((int)UIObject.instance.playerSpikesBlock.spikesCount == 0)
+            if (UIObject.instance.playerSpikesBlock.spikesCount == 0)
             {
                 return;
             }
             _cloneLerp.ThrowSpikes();
-            UIObject.instance.playerSpikesBlock.timeWaitSpikes += (float)UIObject.instance.playerSpikesBlock.spikesCooldown;
+            UIObject.instance.playerSpikesBlock.timeWaitSpikes += UIObject.instance.playerSpikesBlock.spikesCooldown;
             UIObject.instance.playerSpikesBlock.spikesCount--;
             UIObject.instance.playerSpikesBlock.Show();
         }
         else
         {
-            if ((int)UIObject.instance.playerSpikesBlock.blocksCount == 0)
+            if (UIObject.instance.playerSpikesBlock.blocksCount == 0)
             {
                 return;
             }
@@ -772,7 +772,7 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
                 return;
             }
             _cloneLerp.ThrowBlock();
-            UIObject.instance.playerSpikesBlock.timeWaitBlock += (float)UIObject.instance.playerSpikesBlock.blockCooldown;
+            UIObject.instance.playerSpikesBlock.timeWaitBlock += UIObject.instance.playerSpikesBlock.blockCooldown;
             UIObject.instance.playerSpikesBlock.blocksCount--;
             UIObject.instance.playerSpikesBlock.Show();
         }

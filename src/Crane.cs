@@ -30,8 +30,8 @@ public class Crane : Photon.MonoBehaviour
 	{
 		// Resyncs only when the local animation time differs from the master's by more than one
 		// percent either way.
-		float num = _animator.GetCurrentAnimatorStateInfo(0).normalizedTime / x;
-		if (num > 1.01f || num < 0.99f)
+		float ratio = _animator.GetCurrentAnimatorStateInfo(0).normalizedTime / x;
+		if (ratio > 1.01f || ratio < 0.99f)
 		{
 			_animator.Play("Crane", 0, x);
 		}

@@ -393,9 +393,9 @@ public class CrownView : Photon.MonoBehaviour
 		{
 			LerpCar[] cars = FindObjectsOfType(typeof(LerpCar)) as LerpCar[];
 			listCars = new List<LerpCar>();
-			foreach (LerpCar obj in cars)
+			foreach (LerpCar car in cars)
 			{
-				listCars.Add(obj);
+				listCars.Add(car);
 			}
 		}
 		catch

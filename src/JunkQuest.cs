@@ -49,26 +49,20 @@ public class JunkQuest : Photon.MonoBehaviour
 	/// </summary>
 	public void SpawnCarBox()
 	{
-		GameObject gameObject = PhotonNetwork.Instantiate("CarBox", carBoxSpawn.position, carBoxSpawn.rotation, 0);
-		CarCameras.instance.target = gameObject.transform;
+		GameObject carBox = PhotonNetwork.Instantiate("CarBox", carBoxSpawn.position, carBoxSpawn.rotation, 0);
+		CarCameras.instance.target = carBox.transform;
 		CarCameras.instance.distanceMin = 7f;
 		CarCameras.instance.distanceMin = 7f;
 		CarCameras.instance.distance = 7f;
 		GameObject[] btns = UIObject.instance.btns;
 		for (int i = 0; i < btns.Length; i++)
 		{
-			btns[i].SetActive(value: false);
+			btns[i].SetActive(false);
 		}
 		// Force ranges are fixed: X from -180000 to -100000, Y from 400000 to 600000, Z from 80000
 		// to 150000, and each torque axis from -5000 to 5000.
-		int num = UnityEngine.Random.Range(-180000, -100000);
-		int num2 = UnityEngine.Random.Range(400000, 600000);
-		int num3 = UnityEngine.Random.Range(80000, 150000);
-		int num4 = UnityEngine.Random.Range(-5000, 5000);
-		int num5 = UnityEngine.Random.Range(-5000, 5000);
-		int num6 = UnityEngine.Random.Range(-5000, 5000);
-		gameObject.GetComponent<Rigidbody>().AddForce(new Vector3(num, num2, num3));
-		gameObject.GetComponent<Rigidbody>().AddTorque(new Vector3(num4, num5, num6));
+		carBox.GetComponent<Rigidbody>().AddForce(new Vector3(UnityEngine.Random.Range(-180000, -100000), UnityEngine.Random.Range(400000, 600000), UnityEngine.Random.Range(80000, 150000)));
+		carBox.GetComponent<Rigidbody>().AddTorque(new Vector3(UnityEngine.Random.Range(-5000, 5000), UnityEngine.Random.Range(-5000, 5000), UnityEngine.Random.Range(-5000, 5000)));
 		Dictionary<string, object> eventParameters = new Dictionary<string, object>();
 		eventParameters["Junk"] = "SpawnCarBox";
 		AppMetrica.Instance.ReportEvent("Quest", eventParameters);
@@ -81,30 +75,30 @@ public class JunkQuest : Photon.MonoBehaviour
 	public void SpawnBB()
 	{
 		GetComponent<AudioSource>().Play();
-		GameObject gameObject = PhotonNetwork.Instantiate("BreakingBadRV", transform.position, transform.rotation, 0);
-		CarCameras.instance.target = gameObject.transform;
+		GameObject car = PhotonNetwork.Instantiate("BreakingBadRV", transform.position, transform.rotation, 0);
+		CarCameras.instance.target = car.transform;
 		CarCameras.instance.distanceMin = 12f;
 		CarCameras.instance.distanceMin = 12f;
 		CarCameras.instance.height = 6f;
 		CarCameras.instance.pitchAngle = -2.5f;
 		// Later swaps find the current car through CarSpawner.instance.clone, so it has to point
 		// at the new car.
-		CarSpawner.instance.clone = gameObject;
+		CarSpawner.instance.clone = car;
 		CarSpawner.instance._cloneMass = 1500f;
-		gameObject.GetComponent<CarDynamics>().skidmarks = Skidmarks.instance;
-		gameObject.GetComponent<MobileArrowCarController>().throttleButton.texture = UIObject.instance.setTouchThrottle;
-		gameObject.GetComponent<MobileArrowCarController>().brakeButton.texture = UIObject.instance.setTouchBrake;
-		gameObject.GetComponent<MobileArrowCarController>().handbrakeButton.texture = UIObject.instance.setTouchHandbrake;
-		gameObject.GetComponent<MobileArrowCarController>().steerLeftButton.texture = UIObject.instance.setTouchLeft;
-		gameObject.GetComponent<MobileArrowCarController>().steerRightButton.texture = UIObject.instance.setTouchRight;
-		gameObject.GetComponent<MobileCarController>().throttleButton.texture = UIObject.instance.setAxThrottle;
-		gameObject.GetComponent<MobileCarController>().brakeButton.texture = UIObject.instance.setAxBrake;
-		gameObject.GetComponent<MobileCarController>().handbrakeButton.texture = UIObject.instance.setAxHandbrake;
-		gameObject.GetComponent<WheelCarController>().throttleButton.texture = UIObject.instance.setWheelThrottle;
-		gameObject.GetComponent<WheelCarController>().brakeButton.texture = UIObject.instance.setWheelBrake;
-		gameObject.GetComponent<WheelCarController>().handbrakeButton.texture = UIObject.instance.setWheelHandbrake;
-		gameObject.GetComponent<WheelCarController>().wheelButton = UIObject.instance.setWheelWheel;
-		gameObject.GetComponent<WheelCarController>().cam = UIObject.instance.uiCam;
+		car.GetComponent<CarDynamics>().skidmarks = Skidmarks.instance;
+		car.GetComponent<MobileArrowCarController>().throttleButton.texture = UIObject.instance.setTouchThrottle;
+		car.GetComponent<MobileArrowCarController>().brakeButton.texture = UIObject.instance.setTouchBrake;
+		car.GetComponent<MobileArrowCarController>().handbrakeButton.texture = UIObject.instance.setTouchHandbrake;
+		car.GetComponent<MobileArrowCarController>().steerLeftButton.texture = UIObject.instance.setTouchLeft;
+		car.GetComponent<MobileArrowCarController>().steerRightButton.texture = UIObject.instance.setTouchRight;
+		car.GetComponent<MobileCarController>().throttleButton.texture = UIObject.instance.setAxThrottle;
+		car.GetComponent<MobileCarController>().brakeButton.texture = UIObject.instance.setAxBrake;
+		car.GetComponent<MobileCarController>().handbrakeButton.texture = UIObject.instance.setAxHandbrake;
+		car.GetComponent<WheelCarController>().throttleButton.texture = UIObject.instance.setWheelThrottle;
+		car.GetComponent<WheelCarController>().brakeButton.texture = UIObject.instance.setWheelBrake;
+		car.GetComponent<WheelCarController>().handbrakeButton.texture = UIObject.instance.setWheelHandbrake;
+		car.GetComponent<WheelCarController>().wheelButton = UIObject.instance.setWheelWheel;
+		car.GetComponent<WheelCarController>().cam = UIObject.instance.uiCam;
 		Dictionary<string, object> eventParameters = new Dictionary<string, object>();
 		eventParameters["Junk"] = "SpawnBreakingBad";
 		AppMetrica.Instance.ReportEvent("Quest", eventParameters);

@@ -44,10 +44,10 @@ public class LightningVFXController : MonoBehaviour
 	private void OnTriggerEnter(Collider other)
 	{
 		// Only the local player's own car body counts, and the selected car index 19 is left out.
-		if (other.tag == "carBody" && (bool)other.GetComponent<ColliderDetector>() && other.GetComponent<ColliderDetector>().photonView.isMine)
+		if (other.tag == "carBody" && other.GetComponent<ColliderDetector>() && other.GetComponent<ColliderDetector>().photonView.isMine)
 		{
-			PhotonView componentInParent = other.GetComponentInParent<PhotonView>();
-			if (ObscuredPrefs.GetInt("selectedCar") != 19 && (bool)componentInParent && componentInParent.isMine)
+			PhotonView carView = other.GetComponentInParent<PhotonView>();
+			if (ObscuredPrefs.GetInt("selectedCar") != 19 && carView && carView.isMine)
 			{
 				// The event is reported only when no lightning effect is already active, so a
 				// repeat hit while charged sends no second event.

@@ -22,16 +22,16 @@ public class Magnet : MonoBehaviour
 		{
 			return;
 		}
-		Collider[] array = Physics.OverlapSphere(transform.position, radius, layerMask);
-		for (int i = 0; i < array.Length; i++)
+		Collider[] colliders = Physics.OverlapSphere(transform.position, radius, layerMask);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (array[i].gameObject.tag == "carBody")
+			if (colliders[i].gameObject.tag == "carBody")
 			{
-				Vector3 vector = transform.position - array[i].transform.position;
+				Vector3 toMagnet = transform.position - colliders[i].transform.position;
 				// Pull falls off with the square of distance; at 2 m with the default factor it is
 				// 400000 / 4 = 100000 toward the magnet.
-				array[i].GetComponentInParent<Rigidbody>().AddForce(vector.normalized * factor / vector.sqrMagnitude);
-				print(vector.normalized * factor / vector.sqrMagnitude);
+				colliders[i].GetComponentInParent<Rigidbody>().AddForce(toMagnet.normalized * factor / toMagnet.sqrMagnitude);
+				print(toMagnet.normalized * factor / toMagnet.sqrMagnitude);
 				// Sets the spawner's timer to zero on every physics step that a car body is being
 				// pulled.
 				CarSpawner.instance.time = 0f;

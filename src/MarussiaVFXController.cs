@@ -26,10 +26,10 @@ public class MarussiaVFXController : MonoBehaviour
         var CarChassisSkin = GetComponentInParent<CarSkin>();
         // Needs a parent CarSkin with at least six skins; the first and last objects keep their
         // own material.
-        var obj = CarChassisSkin.skins[5].objectsToEnable;
-        for (int i = 1; i < obj.Length-1; i++)
+        var objects = CarChassisSkin.skins[5].objectsToEnable;
+        for (int i = 1; i < objects.Length-1; i++)
         {
-            obj[i].GetComponent<MeshRenderer>().material = material;
+            objects[i].GetComponent<MeshRenderer>().material = material;
         }
 
         dissolvePropertyID = Shader.PropertyToID("_DissolveProgress");

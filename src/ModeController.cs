@@ -62,7 +62,7 @@ public class ModeController : MonoBehaviour, IRewardedVideoAdListener {
 
   void Update(){
 
-    if((bool)videoShown){
+    if(videoShown){
       UIObject.instance.x2.SetActive(false);
     }
 

@@ -11,14 +11,14 @@ public class MonolitTrigger : MonoBehaviour
 		{
 			return;
 		}
-		if (other.tag == "carBody" && (bool)other.GetComponent<ColliderDetector>() && other.GetComponent<ColliderDetector>().photonView.isMine)
+		if (other.tag == "carBody" && other.GetComponent<ColliderDetector>() && other.GetComponent<ColliderDetector>().photonView.isMine)
 		{
 			if (other.GetComponentInParent<CarSkin>().obscuredSelectedSkin != "0")
 			{
 				return;
 			}
 			// Drops off one potato per entry, only when the car is carrying any.
-			if ((int)other.GetComponentInParent<LerpCar>().potatoBags > 0)
+			if (other.GetComponentInParent<LerpCar>().potatoBags > 0)
 			{
 				other.GetComponentInParent<LerpCar>().PutPotato();
 				GetComponent<AudioSource>().Play();

@@ -47,19 +47,19 @@ public class NightQuest : MonoBehaviour
 		material.SetFloat(maskName[k], 1f);
 		if (k == 1)
 		{
-			shaurmaKuban.SetActive(value: false);
-			shaurmaPeter.SetActive(value: true);
+			shaurmaKuban.SetActive(false);
+			shaurmaPeter.SetActive(true);
 		}
-		bool flag = true;
+		bool earlierLit = true;
 		// Checks only kiosks below k; kiosk 0 always passes.
 		for (int i = 0; i < k; i++)
 		{
 			if (!kiosk[i])
 			{
-				flag = false;
+				earlierLit = false;
 			}
 		}
-		if (!flag)
+		if (!earlierLit)
 		{
 			TurnOffKiosks();
 		}
@@ -69,7 +69,7 @@ public class NightQuest : MonoBehaviour
 		}
 		// Once all three are lit, the reward spawns once; tronSpawned then blocks further hits and
 		// resets.
-		if ((bool)kiosk[0] && (bool)kiosk[1] && (bool)kiosk[2])
+		if (kiosk[0] && kiosk[1] && kiosk[2])
 		{
 			tronSpawned = true;
 			GetComponent<AudioSource>().Play();
@@ -83,8 +83,8 @@ public class NightQuest : MonoBehaviour
 		material.SetFloat(maskName[0], 1f);
 		material.SetFloat(maskName[1], 1f);
 		material.SetFloat(maskName[2], 1f);
-		shaurmaKuban.SetActive(value: false);
-		shaurmaPeter.SetActive(value: true);
+		shaurmaKuban.SetActive(false);
+		shaurmaPeter.SetActive(true);
 	}
 
 	public void TurnOffKiosks()
@@ -96,8 +96,8 @@ public class NightQuest : MonoBehaviour
 			material.SetFloat(maskName[0], 0f);
 			material.SetFloat(maskName[1], 0f);
 			material.SetFloat(maskName[2], 0f);
-			shaurmaKuban.SetActive(value: true);
-			shaurmaPeter.SetActive(value: false);
+			shaurmaKuban.SetActive(true);
+			shaurmaPeter.SetActive(false);
 		}
 		LightningVFXController.instance.StopCarLightnings();
 	}

@@ -9,10 +9,10 @@ public class Potato : MonoBehaviour
 
 	private void Update()
 	{
-		if ((float)timeToResp > 0f)
+		if (timeToResp > 0f)
 		{
 			timeToResp -= Time.deltaTime;
-			if ((float)timeToResp <= 0f && !spawned)
+			if (timeToResp <= 0f && !spawned)
 			{
 				spawned = true;
 				GetComponent<MeshRenderer>().enabled = true;
@@ -31,14 +31,14 @@ public class Potato : MonoBehaviour
 		{
 			return;
 		}
-		if (other.tag == "carBody" && (bool)other.GetComponent<ColliderDetector>() && other.GetComponent<ColliderDetector>().photonView.isMine)
+		if (other.tag == "carBody" && other.GetComponent<ColliderDetector>() && other.GetComponent<ColliderDetector>().photonView.isMine)
 		{
 			if (other.GetComponentInParent<CarSkin>().obscuredSelectedSkin != "0")
 			{
 				return;
 			}
 			// A car can hold at most 14 bags.
-			if ((int)other.GetComponentInParent<LerpCar>().potatoBags < 14)
+			if (other.GetComponentInParent<LerpCar>().potatoBags < 14)
 			{
 				other.GetComponentInParent<LerpCar>().TakePotato(this);
 				PotatoManager.instance.GetComponent<AudioSource>().Play();

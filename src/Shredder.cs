@@ -16,7 +16,7 @@ public class Shredder : MonoBehaviour
 		if (!triggered && PhotonNetwork.connected && PhotonNetwork.inRoom && other.tag == "carBody" && other.GetComponentInParent<PhotonView>().isMine)
 		{
 			triggered = true;
-			fatality.SetActive(value: true);
+			fatality.SetActive(true);
 		}
 	}
 
@@ -41,8 +41,8 @@ public class Shredder : MonoBehaviour
 			// After 4.5 seconds the overlay and the shredder turn off, so it cannot fire again.
 			if (timer > 4.5f)
 			{
-				fatality.SetActive(value: false);
-				gameObject.SetActive(value: false);
+				fatality.SetActive(false);
+				gameObject.SetActive(false);
 			}
 		}
 	}

@@ -16,7 +16,7 @@ public class TronCollider : MonoBehaviour
             if (col.collider.tag.Equals("Car"))
                 if (col.collider.GetComponentInParent<PhotonView>() && col.collider.GetComponentInParent<PhotonView>().isMine)
                     if(!NightQuest.instance.kiosk[kiosk])
-                        NightQuest.instance.HitKiosk((int)kiosk);
+                        NightQuest.instance.HitKiosk(kiosk);
         }
     }
 }
