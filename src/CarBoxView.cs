@@ -6,7 +6,7 @@ public class CarBoxView : Photon.MonoBehaviour
 {
 	private Rigidbody carRigidbody;
 
-	private double tt;
+	private double lastTimestamp;
 
 	private Vector3 pos;
 
@@ -41,11 +41,11 @@ public class CarBoxView : Photon.MonoBehaviour
 		}
 		// A second packet with the same timestamp is skipped, so one update is never applied
 		// twice.
-		if (tt == info.timestamp)
+		if (lastTimestamp == info.timestamp)
 		{
 			return;
 		}
-		tt = info.timestamp;
+		lastTimestamp = info.timestamp;
 		pos = Vector3.zero;
 		rot = Vector3.zero;
 		vel = Vector3.zero;
@@ -62,8 +62,7 @@ public class CarBoxView : Photon.MonoBehaviour
 		{
 			try
 			{
-				Quaternion quaternion = Quaternion.Euler(rot);
-				transform.localRotation = quaternion;
+				transform.localRotation = Quaternion.Euler(rot);
 			}
 			catch (Exception)
 			{

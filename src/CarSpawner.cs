@@ -564,10 +564,10 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
 	void Respawn()
 	{
-        Quaternion quaternion = new Quaternion();
-		quaternion.eulerAngles = resetRotation;
+        Quaternion rotation = new Quaternion();
+		rotation.eulerAngles = resetRotation;
 		_cloneTransform.position = resetPosition + new Vector3(0f, 0.1f, 0f);
-        _cloneTransform.rotation = quaternion;
+        _cloneTransform.rotation = rotation;
 		_cloneRigidbody.velocity = Vector3.zero;
 		_cloneRigidbody.angularVelocity = Vector3.zero;
 		time = 0f;
@@ -661,9 +661,9 @@ public class CarSpawner : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialA
 
 	public void NewScreenshot(Texture2D texture)
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["Take"] = true;
-		AppMetrica.Instance.ReportEvent("Screenshot", dictionary);
+		Dictionary<string, object> eventParameters = new Dictionary<string, object>();
+		eventParameters["Take"] = true;
+		AppMetrica.Instance.ReportEvent("Screenshot", eventParameters);
 		tempTexture = texture;
         UIObject.instance.screenshotTexture.width = 540;
         // Preview width is fixed at 540 and height keeps the screen's aspect; 1920x1080 gives 303

@@ -59,12 +59,12 @@ public class LightningVFXController : MonoBehaviour
 				}
 				GetComponent<AudioSource>().Play();
 				NightQuest.instance.isCarLightnings = true;
-				CarSkin componentInParent2 = other.GetComponentInParent<CarSkin>();
+				CarSkin carSkin = other.GetComponentInParent<CarSkin>();
 				// A new hit restarts the effect and its full duration.
 				StopAllCoroutines();
 				// Emits lightning over the mesh of the first enabled object of the active skin;
 				// that skin needs a MeshFilter under that object.
-				StartCoroutine(PlayCarLightnings(componentInParent2.skins[componentInParent2.realSelected].objectsToEnable[0].GetComponentInChildren<MeshFilter>(), effectTime));
+				StartCoroutine(PlayCarLightnings(carSkin.skins[carSkin.realSelected].objectsToEnable[0].GetComponentInChildren<MeshFilter>(), effectTime));
 			}
 		}
 	}

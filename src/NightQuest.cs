@@ -114,24 +114,24 @@ public class NightQuest : MonoBehaviour
 		PhotonNetwork.Destroy(CarSpawner.instance.clone);
 		// Player properties are reset to the reward car's defaults, skin 5 with no upgrades,
 		// before it spawns, so other clients show it that way.
-		ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
-		hashtable["ping"] = PhotonNetwork.GetPing();
-		hashtable["skin"] = 5;
-		hashtable["turbo"] = ObscuredPrefs.GetBool("turbo");
-		hashtable["clan"] = ObscuredPrefs.GetString("clanId");
+		ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();
+		properties["ping"] = PhotonNetwork.GetPing();
+		properties["skin"] = 5;
+		properties["turbo"] = ObscuredPrefs.GetBool("turbo");
+		properties["clan"] = ObscuredPrefs.GetString("clanId");
 		if (!string.IsNullOrEmpty(ObscuredPrefs.GetString("clanData")))
 		{
 			ClanData clanData = PluginManager.GetPlugin<ISerializerPlugin>(PluginContract.PlayFab_Serializer).DeserializeObject<ClanData>(ObscuredPrefs.GetString("clanData"));
 			// The clan level is sent only when saved clan data exists.
-			hashtable["clanlevel"] = (byte)clanData.level;
+			properties["clanlevel"] = (byte)clanData.level;
 		}
-		hashtable["engine"] = 0;
-		hashtable["brake"] = 0;
-		hashtable["handle"] = 0;
-		hashtable["plate"] = string.Empty;
-		hashtable["region"] = string.Empty;
-		hashtable["url"] = string.Empty;
-		PhotonNetwork.player.SetCustomProperties(hashtable);
+		properties["engine"] = 0;
+		properties["brake"] = 0;
+		properties["handle"] = 0;
+		properties["plate"] = string.Empty;
+		properties["region"] = string.Empty;
+		properties["url"] = string.Empty;
+		PhotonNetwork.player.SetCustomProperties(properties);
 		// The unlock and skin selection are saved in prefs, so they remain after this session.
 		ObscuredPrefs.SetBool("tronunlock", true);
 		ObscuredPrefs.SetInt("selectedSkin15", 5);

@@ -4,12 +4,11 @@ public class Fence : MonoBehaviour
 {
 	private void Awake()
 	{
-		Rigidbody[] componentsInChildren = GetComponentsInChildren<Rigidbody>();
-		foreach (Rigidbody rigidbody in componentsInChildren)
+		foreach (Rigidbody piece in GetComponentsInChildren<Rigidbody>())
 		{
 			// Puts the fence pieces to sleep at load, so they stay still until something hits
 			// them.
-			rigidbody.Sleep();
+			piece.Sleep();
 		}
 	}
 }
