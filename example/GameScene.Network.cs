@@ -1,5 +1,5 @@
 // The network side of the host: remote players' cars, one serialization tick between two copies of an
-// object, and the scene objects of the network jobs (touch buttons, crane, traffic, carried box, potatoes).
+// object, and the networked scene objects (touch buttons, crane, traffic, carried box, potatoes).
 using System.Reflection;
 using ExitGames.Client.Photon;
 using UnityEngine;

@@ -72,7 +72,7 @@ public class CarSkin : MonoBehaviour
 		if (SceneManager.GetActiveScene().buildIndex != 1)
 		{
 			selectedSkin = ObscuredPrefs.GetInt("selectedSkin" + obscuredSelectedSkin);
-			realSelected = ((selectedSkin >= 0) ? selectedSkin : 0);
+			realSelected = selectedSkin >= 0 ? selectedSkin : 0;
 			SetSkin();
 			SetPlates();
 			ViewClearance();
@@ -87,7 +87,7 @@ public class CarSkin : MonoBehaviour
 		{
 			selectedSkin = 0;
 		}
-		realSelected = ((selectedSkin >= 0) ? selectedSkin : 0);
+		realSelected = selectedSkin >= 0 ? selectedSkin : 0;
 		if (spawnObjects)
 		{
 			// The loop runs over objectSpawnName but indexes objectsToEnable, so that array must
@@ -105,7 +105,7 @@ public class CarSkin : MonoBehaviour
 					// with an empty name, keep their current material.
 					if (skins[realSelected].objectMaterialName.Length > i && !string.IsNullOrEmpty(skins[realSelected].objectMaterialName[i]))
 					{
-						spawned.GetComponent<Renderer>().sharedMaterial = (Resources.Load(skins[realSelected].objectMaterialName[i]) as Material);
+						spawned.GetComponent<Renderer>().sharedMaterial = Resources.Load(skins[realSelected].objectMaterialName[i]) as Material;
 					}
 				}
 			}
@@ -117,7 +117,7 @@ public class CarSkin : MonoBehaviour
 				skins[realSelected].objectsToEnable[j].SetActive(true);
 				if (skins[realSelected].objectMaterialName.Length > j && !string.IsNullOrEmpty(skins[realSelected].objectMaterialName[j]))
 				{
-					skins[realSelected].objectsToEnable[j].GetComponent<Renderer>().sharedMaterial = (Resources.Load(skins[realSelected].objectMaterialName[j]) as Material);
+					skins[realSelected].objectsToEnable[j].GetComponent<Renderer>().sharedMaterial = Resources.Load(skins[realSelected].objectMaterialName[j]) as Material;
 				}
 			}
 		}

@@ -79,7 +79,7 @@ public class NightQuest : MonoBehaviour
 
 	public void TurnOnKiosks()
 	{
-		kiosk[0] = (kiosk[1] = (kiosk[2] = true));
+		kiosk[0] = kiosk[1] = kiosk[2] = true;
 		material.SetFloat(maskName[0], 1f);
 		material.SetFloat(maskName[1], 1f);
 		material.SetFloat(maskName[2], 1f);
@@ -92,7 +92,7 @@ public class NightQuest : MonoBehaviour
 		// After the reward spawns, the kiosk visuals stay lit, but the car lightning still stops.
 		if (!tronSpawned)
 		{
-			kiosk[0] = (kiosk[1] = (kiosk[2] = false));
+			kiosk[0] = kiosk[1] = kiosk[2] = false;
 			material.SetFloat(maskName[0], 0f);
 			material.SetFloat(maskName[1], 0f);
 			material.SetFloat(maskName[2], 0f);
