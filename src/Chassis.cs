@@ -35,22 +35,22 @@ public class Chassis : MonoBehaviour
         {
             return;
         }
-        var localVelocity = rigid.transform.InverseTransformDirection(rigid.angularVelocity);
-        var localVelocity2 = rigid.transform.InverseTransformDirection(rigid.velocity).z;
+        var localAngularVelocity = rigid.transform.InverseTransformDirection(rigid.angularVelocity);
+        var forwardSpeed = rigid.transform.InverseTransformDirection(rigid.velocity).z;
 
         // Forward acceleration is estimated from the change in local forward speed since the last
         // applied frame, then eased and clamped.
-        verticalLean = Mathf.Clamp(Mathf.Lerp(verticalLean, ((localVelocity2 - vel) / Time.deltaTime) * chassisVerticalLean, Time.deltaTime * 3f), -verticalLimit, verticalLimit);
-        horizontalLean = Mathf.Clamp(Mathf.Lerp(horizontalLean, localVelocity.y * chassisHorizontalLean, Time.deltaTime * 5f), -horizontalLimit, horizontalLimit);
+        verticalLean = Mathf.Clamp(Mathf.Lerp(verticalLean, ((forwardSpeed - vel) / Time.deltaTime) * chassisVerticalLean, Time.deltaTime * 3f), -verticalLimit, verticalLimit);
+        horizontalLean = Mathf.Clamp(Mathf.Lerp(horizontalLean, localAngularVelocity.y * chassisHorizontalLean, Time.deltaTime * 5f), -horizontalLimit, horizontalLimit);
         // On a NaN, infinite or near-zero lean the rotation is left as it is; vel is still
         // updated, so the next frame's acceleration spans one frame.
         if (float.IsNaN(verticalLean) || float.IsNaN(horizontalLean) || float.IsInfinity(verticalLean) || float.IsInfinity(horizontalLean) || Mathf.Approximately(verticalLean, 0f) || Mathf.Approximately(horizontalLean, 0f))
         {
-            vel = localVelocity2;
+            vel = forwardSpeed;
             return;
         }
         Quaternion newRotation = Quaternion.Euler(verticalLean, this.transform.localRotation.eulerAngles.y, horizontalLean);
         transform.localRotation = newRotation;
-        vel = localVelocity2;
+        vel = forwardSpeed;
     }
 }
