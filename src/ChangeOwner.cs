@@ -39,7 +39,7 @@ public class ChangeOwner : Photon.MonoBehaviour
         if (allowToChange && PhotonNetwork.player.ID == newOwner && !photonView.isMine)
         {
             photonView.TransferOwnership(newOwner);
-            photonView.RPC("OwnerChanged", PhotonTargets.AllBuffered, new object[0]);
+            photonView.RPC("OwnerChanged", PhotonTargets.AllBuffered);
         }
 
         timer += Time.deltaTime;

@@ -299,16 +299,16 @@ public class GameArcadeManager : Photon.MonoBehaviour
     void Spawn()
     {
         int newing;
-        int count = this.spawns.Length;
-        newing = this.old + 1;
+        int count = spawns.Length;
+        newing = old + 1;
         if (newing > (count - 1))
         {
             newing = 0;
         }
-        this.old = newing;
-        point.transform.position = spawns[this.old].transform.position;
-        point.GetComponent<Transform>().rotation = spawns[this.old].GetComponent<Transform>().rotation;
-        point.GetComponent<Transform>().localScale = spawns[this.old].GetComponent<Transform>().localScale;
+        old = newing;
+        point.transform.position = spawns[old].transform.position;
+        point.GetComponent<Transform>().rotation = spawns[old].GetComponent<Transform>().rotation;
+        point.GetComponent<Transform>().localScale = spawns[old].GetComponent<Transform>().localScale;
         waypoint.SetActive(true);
     }
 
@@ -380,11 +380,7 @@ public class GameArcadeManager : Photon.MonoBehaviour
         {
             if (!ended)
             {
-                this.photonView.RPC("EndRace", PhotonTargets.All, new object[]
-                {
-                PhotonNetwork.player,
-                (float) myTimer
-                });
+                photonView.RPC("EndRace", PhotonTargets.All, PhotonNetwork.player, (float)myTimer);
                 ended = true;
 
                 if (PlayFabClientAPI.IsClientLoggedIn())
@@ -435,17 +431,11 @@ public class GameArcadeManager : Photon.MonoBehaviour
             carspawner.DriftFail();
             if (pcount < pointsToGo)
             {
-                this.photonView.RPC("EndDriftRace", PhotonTargets.All, new object[]
-                {
-                PhotonNetwork.player
-                });
+                photonView.RPC("EndDriftRace", PhotonTargets.All, PhotonNetwork.player);
             }
             else
             {
-                this.photonView.RPC("EndDriftRace", PhotonTargets.All, new object[]
-                {
-                PhotonNetwork.player
-                });
+                photonView.RPC("EndDriftRace", PhotonTargets.All, PhotonNetwork.player);
             }
             ended = true;
         }
